@@ -224,7 +224,7 @@ namespace Orbitron
 			InitWaveObjects();
 			// Give null/empty objects an "unused" value
 			for ( int i = 0; i < MAX_WAVE_OBJECTS; ++i )
-				mWaveObjects[ i ] = Wave.WAVEOBJ_UNUSED;
+				mWaveObjects[ i ] = OrbitronGame.MAX_WAVE_OBJECT_TYPE;
 
 			mSpawnDistanceNearTarget = 0.0f;
 
@@ -506,7 +506,7 @@ namespace Orbitron
 				float left_loc = this.OrbitronGame.SCREEN_WIDTH_CENTER - ( width / 2 );
 				float top_loc = this.OrbitronGame.SCREEN_HEIGHT_CENTER - ( height / 2 );
 
-				Color color = new Color( 255, 255, 255, (byte)mWaveHUDTransparency );
+				Color color = new Color( 255, 255, 255, (int)(byte)mWaveHUDTransparency );
 				sprite_batch.Draw( wave_hud, new Vector2( left_loc - ( mWaveHUDScale * velX ), top_loc - ( mWaveHUDScale * velY ) ),
 									null, color, 0, new Vector2( 0, 0 ), ( 1.0f + mWaveHUDScale ), SpriteEffects.None, 0 );
 			}
@@ -544,7 +544,7 @@ namespace Orbitron
 			if ( target_is_driller_instead_of_ship && extra_close_to_target == false )
 			{
 				int next_driller_under_attack = this.OrbitronGame.GetNextSectorUnderAttack();
-				if ( next_driller_under_attack > Sector.NORTH_SECTOR - 1 && next_driller_under_attack < Sector.WEST_SECTOR + 1 )
+				if ( next_driller_under_attack > OrbitronGame.RING_SECTOR_A - 1 && next_driller_under_attack < OrbitronGame.RING_SECTOR_D + 1 )
 					base_pos = this.OrbitronGame.GetDrillerHorizPosOffset( next_driller_under_attack );
 			}
 
@@ -591,15 +591,15 @@ namespace Orbitron
 			// Set the distance from the target from which to spawn enemies
 			mSpawnDistanceNearTarget = WaveManager.mWaveInfo_CountdownMode[ wave_arr_index, 0 ];
 
-			for ( int type = Wave.WAVEOBJ_DRONE; type < Wave.WAVEOBJ_BOOSTGATE + 1; type++ )
+			for ( int type = OrbitronGame.WAVE_OBJECT_RECON; type < OrbitronGame.WAVE_OBJECT_BOOSTGATE + 1; type++ )
 			{
 				for ( int i = 0; i < WaveManager.mWaveAndObjectCounts_CountdownMode[ wave_arr_index, type ]; i++ )
 				{
-					if ( type == Wave.WAVEOBJ_SWORD &&
+					if ( type == OrbitronGame.WAVE_OBJECT_SWORD &&
 						this.OrbitronGame.GetNumActiveSwords() == ( i + 1 ) )
 							continue;
 
-					if ( type == Wave.WAVEOBJ_BOOSTGATE &&
+					if ( type == OrbitronGame.WAVE_OBJECT_BOOSTGATE &&
 						this.OrbitronGame.GetNumActiveBoostgates() == ( i + 1 ) )
 							continue;
 
@@ -613,15 +613,15 @@ namespace Orbitron
 			int wave_arr_index = mCurrentWave - 1;
 			mSpawnDistanceNearTarget = WaveManager.mWaveInfo_GuardianMode[ wave_arr_index, 1 ];
 
-			for ( int type = Wave.WAVEOBJ_DRONE; type < Wave.WAVEOBJ_BOOSTGATE + 1; type++ )
+			for ( int type = OrbitronGame.WAVE_OBJECT_RECON; type < OrbitronGame.WAVE_OBJECT_BOOSTGATE + 1; type++ )
 			{
 				for ( int i = 0; i < WaveManager.mWaveAndObjectCounts_GuardianMode[ wave_arr_index, type ]; i++ )
 				{
-					if ( type == Wave.WAVEOBJ_SWORD &&
+					if ( type == OrbitronGame.WAVE_OBJECT_SWORD &&
 						this.OrbitronGame.GetNumActiveSwords() == ( i + 1 ) )
 							continue;
 
-					if ( type == Wave.WAVEOBJ_BOOSTGATE &&
+					if ( type == OrbitronGame.WAVE_OBJECT_BOOSTGATE &&
 						this.OrbitronGame.GetNumActiveBoostgates() == ( i + 1 ) )
 							continue;
 
@@ -638,15 +638,15 @@ namespace Orbitron
 			int wave_arr_index = mCurrentWave - 1;
 			mSpawnDistanceNearTarget = WaveManager.mWaveInfo_SurvivalMode[ wave_arr_index, 1 ];
 
-			for ( int type = Wave.WAVEOBJ_DRONE; type < Wave.WAVEOBJ_BOOSTGATE + 1; type++ )
+			for ( int type = OrbitronGame.WAVE_OBJECT_RECON; type < OrbitronGame.WAVE_OBJECT_BOOSTGATE + 1; type++ )
 			{
 				for ( int i = 0; i < WaveManager.mWaveAndObjectCounts_SurvivalMode[ wave_arr_index, type ]; i++ )
 				{
-					if ( type == Wave.WAVEOBJ_SWORD &&
+					if ( type == OrbitronGame.WAVE_OBJECT_SWORD &&
 						this.OrbitronGame.GetNumActiveSwords() == ( i + 1 ) )
 							continue;
 
-					if ( type == Wave.WAVEOBJ_BOOSTGATE &&
+					if ( type == OrbitronGame.WAVE_OBJECT_BOOSTGATE &&
 						this.OrbitronGame.GetNumActiveBoostgates() == ( i + 1 ) )
 							continue;
 

@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.GamerServices;
 
 using Color = Microsoft.Xna.Framework.Color;
 
@@ -321,7 +319,7 @@ namespace Orbitron
 
 
             // Additional stuff before splash screen is drawn
-            if (mGameState == Actions.GAMESTATE_STARTUP)
+            if (mGameState == Actions.GAMESTATE_SPLASH_SCREEN)
             {
                 GraphicsDevice.Clear(msBACKGROUND_COLOR);
 

@@ -13,19 +13,11 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Orbitron.Utilities;
-using Orbitron.Utilities.AchievementSystem;
-using Orbitron.Utilities.Particles;
-using Orbitron.Utilities.Serialization;
-using Orbitron.Utilities.SpawnManager;
-using Orbitron.Utilities.WaveManager;
 using SynapseGaming.LightingSystem;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Effects;
 using SynapseGaming.LightingSystem.Lights;
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGamingLightingConsoleHelper;
-using Orbitron.Utilities.GameModeManager;
 
 
 
@@ -54,6 +46,7 @@ namespace Orbitron
         public int gScreenSize_Width  = DEFAULT_SCREEN_SIZE_HORIZONTAL;
         public int gScreenSize_Height = DEFAULT_SCREEN_SIZE_VERTICAL;
 
+        public const int SCREEN_LEFT_POS = 0;
         public int       SCREEN_WIDTH_CENTER;
         public int       SCREEN_HEIGHT_CENTER;
 
@@ -327,6 +320,9 @@ namespace Orbitron
 
 		public const int ORBITRON_MAJOR_VERSION = 1;
 		public const int ORBITRON_MINOR_VERSION = 1;
+
+		public const int METADATA_GAME_SAVE_DATA_MAJOR = ORBITRON_MAJOR_VERSION;
+		public const int METADATA_GAME_SAVE_DATA_MINOR = ORBITRON_MINOR_VERSION;
 
 		public const int ORBITRON_SERVER_MAJOR_VERSION = 1;
 		public const int ORBITRON_SERVER_MINOR_VERSION = 0;
@@ -634,22 +630,22 @@ namespace Orbitron
 		//
 		AudioCameraObject												mAudioCameraObject;
 		RingWorld														mRingWorld;
-		DriverClasses.SpaceShip											mSpaceShip;
+		SpaceShip											mSpaceShip;
 
 		SynapseGaming.LightingSystem.Lights.PointLight					mShipPointLight;
 		SynapseGaming.LightingSystem.Lights.ILight						mSunGameplayLight;
 
-		List<DriverClasses.Boostgate>										mBoostgates;
-		List<DriverClasses.Recon>											mRecons;
-		List<DriverClasses.Fighter>										mFighters;
-		List<DriverClasses.Scanner>										mScanners;
-		List<DriverClasses.Carrier>										mCarriers;
-		List<DriverClasses.Scout>											mScouts;
-		List<DriverClasses.PowerCell>										mPowerCells;
-		List<DriverClasses.Multiplier>										mMultiplierModels;
-		List<DriverClasses.Sword>											mSwords;
-		List<DriverClasses.Atom>											mAtoms;
-		List<DriverClasses.Quark>											mQuarks;
+		List<Boostgate>										mBoostgates;
+		List<Recon>											mRecons;
+		List<Fighter>										mFighters;
+		List<Scanner>										mScanners;
+		List<Carrier>										mCarriers;
+		List<Scout>											mScouts;
+		List<PowerCell>										mPowerCells;
+		List<Multiplier>										mMultiplierModels;
+		List<Sword>											mSwords;
+		List<Atom>											mAtoms;
+		List<Quark>											mQuarks;
 
 
         // Video Mode Manager:
@@ -778,35 +774,8 @@ namespace Orbitron
         [DllImport("user32.dll")]
         static extern bool SystemParametersInfo(uint action, uint param, ref SKEY vparam, uint init);
 
-        struct SKEY
-        {
-
-            public uint cbSize;
-
-            public uint dwFlags;
-
-        }
-
-
-
         [DllImport("user32.dll")]
         static extern bool SystemParametersInfo(uint action, uint param, ref FILTERKEY vparam, uint init);
-
-        struct FILTERKEY
-        {
-            public uint cbSize;
-
-            public uint dwFlags;
-
-            public uint iWaitMSec;
-
-            public uint iDelayMSec;
-
-            public uint iRepeatMSec;
-
-            public uint iBounceMSec;
-
-        }
 
         const uint SPI_GETSTICKYKEYS = 58;
 

@@ -189,7 +189,7 @@ namespace Orbitron
 
             if (!IsNagScreenActive())
             {
-                if (mGameState == Actions.GAMESTATE_SPLASH_SCREENS)
+                if (mGameState == Actions.GAMESTATE_SPLASH_SCREEN)
                 {
                     mSplashScreen.DrawText(mGraphics, mcSpriteBatch);
                 }

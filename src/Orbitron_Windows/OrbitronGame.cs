@@ -8,10 +8,8 @@ using System.Windows.Forms;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Effects;
@@ -23,7 +21,6 @@ using SynapseGaming.LightingSystem.Effects.Passes;
 
 using DPSF;
 
-using Orbitron.StateObjects;
 
 #endregion // Using Statements
 

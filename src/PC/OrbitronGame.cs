@@ -175,7 +175,7 @@ namespace Orbitron
 
         public Viewport GetViewPort()
         {
-            if (gUSE_PHILIPPES_STUFF)
+            if (gUSE_EVDETIXS_STUFF)
             {
                 int w = mGraphics.PreferredBackBufferWidth;
                 int h = (int)((float)w / mLETTERBOXING_AspectRatio + 0.5f);

@@ -1,12 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using Synapse.PP;
-using Synapse;
-using Synapse.Utilities;
-using Synapse.GUI;
 using SynapseGaming.LightingSystem.Cameras;
 using System.IO;
 
@@ -148,39 +143,39 @@ namespace Orbitron
 
         public void LoadTexturesBasedOnResolution()
         { // This is called at startup and when swapping between low and high res textures.
-            OrbitronGame.JustLoadObjectProperly<Texture2D>(ref mAchievementSelectedTexture, "Textures/MainMenu/Milestones/Selected");
-            OrbitronGame.JustLoadObjectProperly<Texture2D>(ref mAchievementUnselectedTexture, "Textures/MainMenu/Milestones/UnSelected");
+            OrbitronGame.JustLoadObjectProperly(ref mAchievementSelectedTexture, "Textures/MainMenu/Milestones/Selected");
+            OrbitronGame.JustLoadObjectProperly(ref mAchievementUnselectedTexture, "Textures/MainMenu/Milestones/UnSelected");
 
             int i = 0;
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyPowerCell" );  // PowerHungry
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonPowerCell" ); i++;
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyPowerCell" );  // PowerHungry
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonPowerCell" ); i++;
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyBoostGate" ); // EscapeTheRing
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture,   "Textures/MainMenu/Milestones/WonBoostGate" ); i++;
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyBoostGate" ); // EscapeTheRing
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture,   "Textures/MainMenu/Milestones/WonBoostGate" ); i++;
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyScanner" ); // Survivalist
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonScanner" ); i++;
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyScanner" ); // Survivalist
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonScanner" ); i++;
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyDriller" ); // Guardian
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonDriller" ); i++;
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyDriller" ); // Guardian
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonDriller" ); i++;
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyAtom" ); // TurnAndBurn
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonAtom" ); i++; 
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyAtom" ); // TurnAndBurn
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonAtom" ); i++; 
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyCarrier" ); // WaveHello
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonCarrier" ); i++;
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyCarrier" ); // WaveHello
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonCarrier" ); i++;
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyRecon" ); // Robot Collector
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonRecon" ); i++;
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyRecon" ); // Robot Collector
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonRecon" ); i++;
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyPilot" ); // Ace Pilot
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonPilot" ); i++;
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyPilot" ); // Ace Pilot
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonPilot" ); i++;
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/Empty100X" ); // To The Limit
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/Won100X" ); i++;
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/Empty100X" ); // To The Limit
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/Won100X" ); i++;
 
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyDrone" ); // GetOnBoard
-            OrbitronGame.JustLoadObjectProperly<Texture2D>( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonDrone" );
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].EmptyTexture, "Textures/MainMenu/Milestones/EmptyDrone" ); // GetOnBoard
+            OrbitronGame.JustLoadObjectProperly( ref mAchievementInfo[i].WonTexture, "Textures/MainMenu/Milestones/WonDrone" );
         }
 
         public void VideoResolutionChanged( bool is_swapping_hi_low_res_textures )

@@ -19,7 +19,6 @@ using SynapseGaming.LightingSystem.Sky;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 using DPSF.ParticleSystems;
 using DPSF;
-using Orbitron.GameStates;
 
 namespace Orbitron
 {
@@ -628,7 +627,7 @@ namespace Orbitron
             int quark_counter = 0;
             for (int i = 0; i < MAX_QUARKS; i++)
             {
-                if (mQuarks[i].mState == Quark.QuarkState.Q_DISABLED)
+                if (mQuarks[i].mState == Quark.Actions.QUARK_INACTIVE_AND_WAITING)
                 {
                     mQuarks[i].SpawnQuark(quark_counter, atoms_pos, atoms_ring_offset_pos, game_time, atom_rotation);
 

@@ -4,10 +4,8 @@ using System.Diagnostics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Net;
 
 using SynapseGaming.LightingSystem.Core;
@@ -17,11 +15,6 @@ using SynapseGaming.LightingSystem.Effects.Deferred;
 using SynapseGaming.LightingSystem.Editor;
 using SynapseGaming.LightingSystem.Helpers;
 
-using RolePlayingSystem;
-using RolePlayingSystem.Conversations;
-using RolePlayingSystem.Screen_SubSystem;
-using RolePlayingSystem.Quests;
-using RolePlayingSystem.Items_and_Inventory;
 
 using DPSF.ParticleSystems;
 using DPSF;

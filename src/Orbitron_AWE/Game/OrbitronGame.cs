@@ -4,20 +4,13 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using System.Runtime;
 
-using PN.Support;
-using Orbitron.Stuff;
-using Orbitron.Helpers;
-using Orbitron.Menus;
-using Orbitron.Support;
 
 #if DEBUG
-using Orbitron.Stuff.Development;
 using System.IO;
 #endif //DEBUG
 
@@ -25,18 +18,14 @@ using DPSF;
 using DPSF.ParticleSystems;
 
 #if WINDOWS
-using Orbitron.Stuff.Libraries.XNA.Error_Message_Box;
 #endif //WINDOWS
 
 #if XBOX360
 using Microsoft.Xna.Framework.Net;
 using EasyStorage;
 using FileMode = System.IO.FileMode;
-using Orbitron.Menus.LIVE;
 #endif //XBOX360
 
-using Orbitron.Menus.Handlers;
-using Orbitron.Stuff.RenderTarget;
 
 namespace Orbitron
 {
@@ -105,15 +94,15 @@ namespace Orbitron
         public void DestroyAllActiveEnemies(bool regradless_of_radius, float within_this_radius, Vector3 from_this_point, float attacker_pos_offset, bool add_points_and_spawn_powercells, bool with_explosion_effect, GameTime game_time)
         {
             int i = 0;
-            i = 0; for (; i < 4; i++) { if (mDrillerManager.mDrillers[i].IsActive() && mDrillerManager.mDrillers[i].IsValidTimeToDie()) { Vector3 pos = mDrillerManager.mDrillers[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells((uint)POINTS_FOR_KILLING_DRILLER, 3, pos, attacker_pos_offset, mDrillerManager.mDrillers[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) { Do_BlastWave_DrillerKilled(pos); Do_EnemyDeath_Effect(pos, Color.Brown); } mDrillerManager.mDrillers[i].Disable(); IncrementNumberOfDrillsKilled(); } }
-            i = 0; for (; i < MAX_RECONS; i++) { if (mRecons[i].IsActive() && mRecons[i].IsValidTimeToDie()) { Vector3 pos = mRecons[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells((uint)POINTS_FOR_KILLING_RECON, 1, pos, attacker_pos_offset, mRecons[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Brown); mRecons[i].Disable(); } }
+            i = 0; for (; i < 4; i++) { if (mDrillerManager.mDrillers[i].IsActive() && mDrillerManager.mDrillers[i].IsValidTimeToDie()) { Vector3 pos = mDrillerManager.mDrillers[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_DRILLER, 3, pos, attacker_pos_offset, mDrillerManager.mDrillers[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) { Do_BlastWave_DrillerKilled(pos); Do_EnemyDeath_Effect(pos, Color.Brown); } mDrillerManager.mDrillers[i].Disable(); IncrementNumberOfDrillsKilled(); } }
+            i = 0; for (; i < MAX_RECONS; i++) { if (mRecons[i].IsActive() && mRecons[i].IsValidTimeToDie()) { Vector3 pos = mRecons[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_RECON, 1, pos, attacker_pos_offset, mRecons[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Brown); mRecons[i].Disable(); } }
             i = 0; for (; i < 6; i++) { if (mAtoms[i].IsActive() && mAtoms[i].IsValidTimeToDie()) { Vector3 pos = mAtoms[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(100, 1, pos, attacker_pos_offset, mAtoms[i].mObjectToRingPosOffset, game_time); for (int scatter = 0; scatter < 3; scatter++) { AddPointsAndSpawnPowerCells(50, 1, pos, attacker_pos_offset, mAtoms[i].mObjectToRingPosOffset, game_time); } } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Red); mAtoms[i].Disable(); } }
             i = 0; for (; i < MAX_QUARKS; i++) { if (mQuarks[i].IsActive() && mQuarks[i].IsValidTimeToDie()) { Vector3 pos = mQuarks[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(50, 1, pos, attacker_pos_offset, mQuarks[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Red); mQuarks[i].Disable(); } }
             i = 0; for (; i < 6; i++) { if (mFighters[i].IsActive() && mFighters[i].IsValidTimeToDie()) { Vector3 pos = mFighters[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(100, 1, pos, attacker_pos_offset, mFighters[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Beige); mFighters[i].Disable(); } }
             i = 0; for (; i < 4; i++) { if (mScanners[i].IsActive() && mScanners[i].IsValidTimeToDie()) { Vector3 pos = mScanners[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(200, 2, pos, attacker_pos_offset, mScanners[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Beige); mScanners[i].Disable(); } }
             i = 0; for (; i < mScanners.Count; i++) { if (mScanners[i] != null) { for (int j = 0; j < mScanners[i].mScannerProjectiles.Count; j++) { if (mScanners[i].mScannerProjectiles[j] != null && mScanners[i].mScannerProjectiles[j].IsActive()) { Vector3 pos = mScanners[i].mScannerProjectiles[j].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } mScanners[i].mScannerProjectiles[j].Disable(); } } } }
             i = 0; for (; i < 10; i++) { if (mScouts[i].IsActive() && mScouts[i].IsValidTimeToDie()) { Vector3 pos = mScouts[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(50, 1, pos, attacker_pos_offset, mScouts[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Green); mScouts[i].Disable(); } }
-            i = 0; for (; i < 1; i++) { if (mSwords[i].IsActive() && mSwords[i].IsValidTimeToDie()) { Vector3 pos = mSwords[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells((uint)POINTS_FOR_KILLING_SWORD, 3, pos, attacker_pos_offset, mSwords[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.White); mSwords[i].Disable(); } }
+            i = 0; for (; i < 1; i++) { if (mSwords[i].IsActive() && mSwords[i].IsValidTimeToDie()) { Vector3 pos = mSwords[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_SWORD, 3, pos, attacker_pos_offset, mSwords[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.White); mSwords[i].Disable(); } }
             i = 0; for (; i < 5; i++) { if (mCarriers[i].IsActive() && mCarriers[i].IsValidTimeToDie()) { Vector3 pos = mCarriers[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(200, 4, pos, attacker_pos_offset, mCarriers[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.White); mCarriers[i].Disable(); Vector3 pos_for_sound = pos / 10.0f; Do_BlastWave_FullEffect(pos_for_sound); DestroyAllActiveEnemies(regradless_of_radius, within_this_radius, from_this_point, mCarriers[i].mObjectToRingPosOffset, add_points_and_spawn_powercells, with_explosion_effect, game_time); } }
         }
 

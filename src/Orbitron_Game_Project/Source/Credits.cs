@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Net;
 using System.Xml.Serialization;
 //-----------------------------------------------------------------------------
@@ -36,7 +35,7 @@ namespace Orbitron
         ///////////////////////////////////////////////////////////////////////
         // constants
         private const float VERT_TEXT_START_POS = 90.0f;
-        string mVersionNumberAsString = "v" + OrbitronGame.MajorVersionNum + "." + OrbitronGame.MinorVersionNum;
+        string mVersionNumberAsString = "v" + OrbitronGame.ORBITRON_MAJOR_VERSION + "." + OrbitronGame.ORBITRON_MINOR_VERSION;
 
         ///////////////////////////////////////////////////////////////////////
         // member variables

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -101,7 +100,7 @@ namespace Orbitron
         {
             // Create all of the Fire Projectiles
             mScannerProjectiles = new List<ScannerProjectile>();
-            for (int i = 0; i < ScannerProjectile.MAX_NUM_SCANNER_PROJECTILES; i++)
+            for (int i = 0; i < OrbitronGame.MAX_SCANNER_PROJECTILES; i++)
             {
                 ScannerProjectile scanner_projectile = new ScannerProjectile();
                 scanner_projectile.Initialize(orbitron_game, sceneinterface, "Models/ScannerFire", this.OrbitronGame.msWorldMatrix, mObjectToRingDistanceOffset);
@@ -350,28 +349,28 @@ namespace Orbitron
         }
         public bool IsScannerProjectileActive(int idx)
         {
-	        if (idx >= 0 && idx < ScannerProjectile.MAX_NUM_SCANNER_PROJECTILES)
+	        if (idx >= 0 && idx < OrbitronGame.MAX_SCANNER_PROJECTILES)
     	        return mScannerProjectiles[idx].IsActive();
             else
                 return false;
         }
         public Vector3 GetScannerProjectilePosition(int idx)
         {
-	        if(idx >= 0 && idx < ScannerProjectile.MAX_NUM_SCANNER_PROJECTILES)
+	        if(idx >= 0 && idx < OrbitronGame.MAX_SCANNER_PROJECTILES)
                 return mScannerProjectiles[idx].Position;
             else
                 return Vector3.Zero;
         }
         public float GetScannerProjectileRingPosOffset(int idx)
         {
-	        if(idx >= 0 && idx < ScannerProjectile.MAX_NUM_SCANNER_PROJECTILES)
+	        if(idx >= 0 && idx < OrbitronGame.MAX_SCANNER_PROJECTILES)
                 return mScannerProjectiles[idx].mObjectToRingPosOffset;
             else
                 return 0;
         }
 	    public void DisableScannerProjectile(int idx)
         {
-	        if(idx >= 0 && idx < ScannerProjectile.MAX_NUM_SCANNER_PROJECTILES)
+	        if(idx >= 0 && idx < OrbitronGame.MAX_SCANNER_PROJECTILES)
                 mScannerProjectiles[idx].Disable();
         }
         public override bool IsValidTimeToDie()
@@ -409,7 +408,7 @@ namespace Orbitron
                 }
             }
             // Only do the fire if we found one that was not already in use
-            if (projectile_index != -1 && projectile_index < ScannerProjectile.MAX_NUM_SCANNER_PROJECTILES)
+            if (projectile_index != -1 && projectile_index < OrbitronGame.MAX_SCANNER_PROJECTILES)
             {
                 // First, turn off the "winding up" sound effect and then
                 // play the "fire" sound effect

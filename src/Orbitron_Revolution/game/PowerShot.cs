@@ -1,6 +1,5 @@
 using DPSF;
 using DPSF.ParticleSystems;
-using LightingSystemDemo;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using LightingSystemDemo;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Core;
 using Microsoft.Xna.Framework.Input;

@@ -3,10 +3,8 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Net;
 
 using SynapseGaming.LightingSystem.Core;
@@ -77,7 +75,7 @@ namespace Orbitron
                 //
                 //Record this particle event.
                 //
-                RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__EnemyDeath, pos, color);
+                RecordParticleEvent(PARTICLE_EVENT_BLASTWAVE_ENEMY_KILLED, pos, color);
             }
 
 
@@ -108,7 +106,7 @@ namespace Orbitron
                 //
                 //Record this particle event.
                 //
-                RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__Explosion, pos, color);
+                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_EFFECT, pos, color);
 
 
 
@@ -123,7 +121,7 @@ namespace Orbitron
                 //
                 //Record this particle event.
                 //
-                RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__Explosion, pos, color);
+                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_EFFECT, pos, color);
             }
 
 
@@ -154,7 +152,7 @@ namespace Orbitron
                 //
                 //Record this particle event.
                 //
-                RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__ExplosionDebris, pos, color);
+                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_DEBRIS_EFFECT, pos, color);
             }
 
 
@@ -183,7 +181,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__ShipDeath, pos, color);
+            RecordParticleEvent(PARTICLE_EVENT_SHIP_DEATH_EFFECT, pos, color);
 
 
 
@@ -197,7 +195,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__ShipDeath, pos, color);
+            RecordParticleEvent(PARTICLE_EVENT_SHIP_DEATH_EFFECT, pos, color);
         }
 
 
@@ -285,7 +283,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__Explosion, pos, color);
+            RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_EFFECT, pos, color);
 
 
 
@@ -300,7 +298,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__Explosion, pos, color);
+            RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_EFFECT, pos, color);
         }
 
 
@@ -337,7 +335,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__ExplosionDebris, pos, color);
+            RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_DEBRIS_EFFECT, pos, color);
         }
 
 
@@ -364,7 +362,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__FlyingSparks, pos, Color.White);
+            RecordParticleEvent(PARTICLE_EVENT_FLYING_SPARKS_EFFECT, pos, Color.White);
         }
 
 
@@ -491,7 +489,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__BlastWaveFullEffect_Music, pos, mcWaveBombParticleSystem.ShockwaveColor);
+            RecordParticleEvent(PARTICLE_EVENT_WAVE_BOMB, pos, mcWaveBombParticleSystem.ShockwaveColor);
         }
 
 
@@ -539,7 +537,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(OrbitronGame.Actions.PARTICLE_EVENT__BoostRingBomb, pos, mcWaveBombParticleSystem.ShockwaveColor);
+            RecordParticleEvent(PARTICLE_EVENT_BOOSTGATE_BOMB, pos, mcWaveBombParticleSystem.ShockwaveColor);
         }
 
 
@@ -597,7 +595,7 @@ namespace Orbitron
 
                     switch (particle_event)
                     {
-                        case Actions.PARTICLE_EVENT__BlastWaveFullEffect:
+                        case PARTICLE_EVENT_BLASTWAVE_FULL_EFFECT:
                             {
                                 float screenshake_magnitude = 5.0f;
                                 float screenshake_duration = 0.75f;
@@ -607,43 +605,43 @@ namespace Orbitron
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__BlastWave_SpawnEffect:
+                        case PARTICLE_EVENT_BLASTWAVE_SPAWN_EFFECT:
                             {
                                 Do_BlastWave_SpawnEffect(position);
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__WarpInSpawn:
+                        case PARTICLE_EVENT_WARP_IN_SPAWN_EFFECT:
                             {
                                 Do_WarpIn_SpawnEffect(position);
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__ShipDeath:
+                        case PARTICLE_EVENT_SHIP_DEATH_EFFECT:
                             {
                                 Do_ShipDeath_Effect(position);
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__Explosion:
+                        case PARTICLE_EVENT_EXPLOSION_EFFECT:
                             {
                                 DoExplosionEffect(position, color);
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__ExplosionDebris:
+                        case PARTICLE_EVENT_EXPLOSION_DEBRIS_EFFECT:
                             {
                                 DoExplosionDebrisEffect(position, color);
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__FlyingSparks:
+                        case PARTICLE_EVENT_FLYING_SPARKS_EFFECT:
                             {
                                 DoFlyingSparksEffect(position, color);
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__BlastWaveFullEffect_Music:
+                        case PARTICLE_EVENT_WAVE_BOMB:
                             {
                                 float screenshake_magnitude = 5.0f;
                                 float screenshake_duration = 0.75f;
@@ -653,13 +651,13 @@ namespace Orbitron
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__EnemyDeath:
+                        case PARTICLE_EVENT_BLASTWAVE_ENEMY_KILLED:
                             {
                                 Do_BlastWave_EnemyKilled(position, color);
                             }
                             break;
 
-                        case Actions.PARTICLE_EVENT__BoostRingBomb:
+                        case PARTICLE_EVENT_BOOSTGATE_BOMB:
                             {
                                 float screenshake_magnitude = 3.0f;
                                 float screenshake_duration = 0.5f;

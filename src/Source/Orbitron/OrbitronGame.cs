@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SynapseGaming.LightingSystem.Core;
@@ -11,11 +10,8 @@ using SynapseGaming.LightingSystem.Effects.Passes;
 using SynapseGaming.LightingSystem.Rendering;
 using EasyStorage;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
-using MenuSystem;
-using XTLib;
 using SynapseGaming.LightingSystem.Editor;
 using Microsoft.Xna.Framework.Net;
-using ClickerLib;
 using DPSF;
 using DPSF.ParticleSystems;
 // optimization
@@ -798,11 +794,11 @@ namespace Orbitron
             //Setup our toggle
             SKEY toggleSticky = StartupStickyKeys;
 
-            if ((toggleSticky.dwFlags & (uint)StickyKeysFlags.StickyKeysOn) == 0)
+            if ((toggleSticky.dwFlags & SKF_STICKYKEYSON) == 0)
             {
                 //cancel shortcutkeys
-                toggleSticky.dwFlags = toggleSticky.dwFlags & ~(uint)StickyKeysFlags.StickyKeysHotKeyActive;
-                toggleSticky.dwFlags = toggleSticky.dwFlags & ~(uint)StickyKeysFlags.StickyKeysConfirmHotKey;
+                toggleSticky.dwFlags = toggleSticky.dwFlags & ~SKF_HOTKEYACTIVE;
+                toggleSticky.dwFlags = toggleSticky.dwFlags & ~SKF_CONFIRMHOTKEY;
 
                 SystemParametersInfo(SPI_SETSTICKYKEYS, SKEYSize, ref toggleSticky, 0);
             }

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -1854,7 +1853,7 @@ namespace Orbitron
 			if (OrbitronGame.IsPauseMenuActive())
 				transparency = 128;
 			//
-			Color color = new Color(255, 255, 255, (byte)transparency);
+			Color color = new Color(255, 255, 255, (int)(byte)transparency);
 			//
 			int height = OrbitronGame.CalculateHeightBasedOnResolution_ForHighResTextures(mGuardianStatsHUD.Height);
 			int width = OrbitronGame.CalculateWidthBasedOnResolution_ForHighResTextures(mGuardianStatsHUD.Width);
@@ -1908,7 +1907,7 @@ namespace Orbitron
 			if (OrbitronGame.IsPauseMenuActive())
 				transparency = 128;
 			//
-			Color color = new Color(255, 255, 255, (byte)transparency);
+			Color color = new Color(255, 255, 255, (int)(byte)transparency);
 			//
 			int height = OrbitronGame.CalculateHeightBasedOnResolution_ForHighResTextures(mSurvialStatsHUD.Height);
 			int width = OrbitronGame.CalculateWidthBasedOnResolution_ForHighResTextures(mSurvialStatsHUD.Width);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -65,7 +64,7 @@ namespace Orbitron
 		public void LoadContent(SceneInterface scene_interface, Matrix world_matrix, float ship_to_ring_distance_offset)
 		{
 			mDrillers = new List<Driller>();
-			for (int count = 0; count < OrbitronGame.MAXDRILLERS; count++)
+			for (int count = 0; count < OrbitronGame.MAX_DRILLERS; count++)
 			{
 				Driller driller = new Driller();
 
@@ -121,7 +120,7 @@ namespace Orbitron
 			mNextDrillToBeActivated = next_sector_to_launch;
 
 			// don't activate a new 'driller' attack if just starting the game
-			if (OrbitronGame.GetWave() > 1 && mNextDrillToBeActivated >= (int)RingSector.RingID.RING0 && mNextDrillToBeActivated < (int)RingSector.RingID.COUNT)
+			if (OrbitronGame.GetWave() > 1 && mNextDrillToBeActivated >= OrbitronGame.RING_SECTOR_A && mNextDrillToBeActivated < OrbitronGame.MAX_SECTORS)
 			{
 				OrbitronGame.mcAudioManager.PlayWarpInSFX();
 				mTimeUntilNextDrill = TimeSpan.FromSeconds(3);
@@ -142,7 +141,7 @@ namespace Orbitron
 
 
 			if (mNextDrillToBeActivated > -1 && 
-				mNextDrillToBeActivated < (int)RingSector.RingID.COUNT)
+				mNextDrillToBeActivated < OrbitronGame.MAX_SECTORS)
 			{
 				mDrillers[mNextDrillToBeActivated].SetupDrill();
 				mNumDrillsActivated++;
@@ -172,7 +171,7 @@ namespace Orbitron
 
 		public void GameEnd()
 		{
-			for (int x = 0; x < OrbitronGame.MAXDRILLERS; x++)
+			for (int x = 0; x < OrbitronGame.MAX_DRILLERS; x++)
 			{
 				mDrillers[x].GameEnd();
 			}
@@ -182,7 +181,7 @@ namespace Orbitron
 		{
 			for (int count = 0; count < mDrillers.Count; count++)
 			{
-				if (mDrillers[count].mState == Driller.DrillerState.INACTIVE)
+				if (mDrillers[count].mState == Driller.Actions.DRILLER_INACTIVE_AND_WAITING)
 				{
 					continue;
 				}
@@ -219,7 +218,7 @@ namespace Orbitron
 		{
 			for (int count = 0; count < mDrillers.Count; count++)
 			{
-				if (mDrillers[count].mState == Driller.DrillerState.INACTIVE || 
+				if (mDrillers[count].mState == Driller.Actions.DRILLER_INACTIVE_AND_WAITING || 
 					!mDrillers[count].IsValidTimeToDie())
 				{
 					continue;
@@ -292,7 +291,7 @@ namespace Orbitron
 		{
 			for (int x = 0; x < mDrillers.Count; x++)
 			{
-				if (mDrillers[x].mState != Driller.DrillerState.INACTIVE)
+				if (mDrillers[x].mState != Driller.Actions.DRILLER_INACTIVE_AND_WAITING)
 				{
 					mDrillers[x].PlayerRespawns(game_time);
 				}
@@ -305,8 +304,8 @@ namespace Orbitron
 			int sector;
 			if (this.OrbitronGame.GetWave() <= 2)
 			{
-				sector = (int)RingSector.RingID.RING0;
-				if (mDrillers[sector].mState == Driller.DrillerState.INACTIVE && !OrbitronGame.IsRingSectorDead(sector))
+				sector = OrbitronGame.RING_SECTOR_A;
+				if (mDrillers[sector].mState == Driller.Actions.DRILLER_INACTIVE_AND_WAITING && !OrbitronGame.IsRingSectorDead(sector))
 				{
 					return sector;
 				}
@@ -315,7 +314,7 @@ namespace Orbitron
 			float spaceship_pos_radians = OrbitronGame.GetSpaceshipHorizontalPosOffset();
 			spaceship_pos_radians = OrbitronGame.HandlePositionOffsetAroundRingWrapping(spaceship_pos_radians);
 
-			int closest_sector = (int)RingSector.RingID.COUNT;
+			int closest_sector = OrbitronGame.MAX_SECTORS;
 			float[] asteroid_radians = new float[4];
 			int[] asteroid_idx = new int[4];
 
@@ -324,12 +323,12 @@ namespace Orbitron
 				asteroid_radians[count] = -1.0f;
 				asteroid_idx[count] = count;
 
-				if (mDrillers[count].mState == Driller.DrillerState.INACTIVE)
+				if (mDrillers[count].mState == Driller.Actions.DRILLER_INACTIVE_AND_WAITING)
 				{
 					if (!OrbitronGame.IsRingSectorDead(count))
 					{
 						if (count != mLastDrillerToDie ||
-							(count == mLastDrillerToDie && OrbitronGame.GetNumSectorsDead() == (int)RingSector.RingID.COUNT))
+							(count == mLastDrillerToDie && OrbitronGame.GetNumSectorsDead() == OrbitronGame.MAX_SECTORS))
 						{
 							float radians = mDrillers[count].mObjectToRingPosOffset;
 							float handled = OrbitronGame.HandlePositionOffsetAroundRingWrapping(radians);
@@ -366,14 +365,14 @@ namespace Orbitron
 				}
 			}
 
-			int temp = (int)RingSector.RingID.COUNT - 1;
+			int temp = OrbitronGame.MAX_SECTORS - 1;
 			if (mNumDrillsActivated < 1)
 			{
-				temp = (int)RingSector.RingID.RING0;
+				temp = OrbitronGame.RING_SECTOR_A;
 			}
 			else
 			{
-				temp = (int)RingSector.RingID.RING1;
+				temp = OrbitronGame.RING_SECTOR_B;
 			}
 
 			int rand = RNG.GetRandomInt(0, temp);
@@ -383,7 +382,7 @@ namespace Orbitron
 				rand--;
 				if (rand < 0)
 				{
-					closest_sector = (int)RingSector.RingID.COUNT;
+					closest_sector = OrbitronGame.MAX_SECTORS;
 					break;
 				}
 				closest_sector = asteroid_idx[rand];
@@ -406,7 +405,7 @@ namespace Orbitron
 
 		private float GetDrillerHorizPosOffset(int driller_idx)
 		{
-			if(driller_idx >= (int)RingSector.RingID.RING0 && driller_idx < (int)RingSector.RingID.COUNT)
+			if(driller_idx >= OrbitronGame.RING_SECTOR_A && driller_idx < OrbitronGame.MAX_SECTORS)
 			{
 				return mDrillers[driller_idx].mObjectToRingPosOffset;
 			}

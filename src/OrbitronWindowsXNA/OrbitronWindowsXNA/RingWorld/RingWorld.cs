@@ -69,7 +69,7 @@ namespace Orbitron
 
 		public override void LoadContent(OrbitronGame orbitron_game, SceneInterface sceneinterface, Matrix worldmatrix)
 		{
-			for (int count = 0; count < (int)RingSector.RingID.COUNT; count++)
+			for (int count = 0; count < OrbitronGame.MAX_SECTORS; count++)
 			{
 			}
 		}
@@ -77,7 +77,7 @@ namespace Orbitron
 
 		public override void UnloadContent()
 		{
-			for (int count = 0; count < (int)RingSector.RingID.COUNT; count++)
+			for (int count = 0; count < OrbitronGame.MAX_SECTORS; count++)
 			{
 				this.mRingSectors[count].UnloadContent();
 			}
@@ -99,7 +99,7 @@ namespace Orbitron
 			int count = 0;
 			if (this.mRingSectors != null)
 			{
-				for (count = 0; count < (int)RingSector.RingID.COUNT; count++)
+				for (count = 0; count < OrbitronGame.MAX_SECTORS; count++)
 				{
 					mRingSectors[count].Initialize(OrbitronGame);
 					mRingSectors[count].SetSectorIndex(count);
@@ -115,22 +115,22 @@ namespace Orbitron
 
 			this.mRingSectors = new List<RingSector>();
 
-			for (count = 0; count < (int)RingSector.RingID.COUNT; count++)
+			for (count = 0; count < OrbitronGame.MAX_SECTORS; count++)
 			{
 				RingSector ring_sector = new RingSector();
 
 				ring_sector.Initialize(OrbitronGame);
 				ring_sector.SetSectorIndex(count);
 
-				if (count == (int)RingSector.RingID.RING0)
+				if (count == OrbitronGame.RING_SECTOR_A)
 				{
 					ring_sector.SetAmbientAudioPosition(horiz_pos0);
 				}
-				else if (count == (int)RingSector.RingID.RING1)
+				else if (count == OrbitronGame.RING_SECTOR_B)
 				{
 					ring_sector.SetAmbientAudioPosition(horiz_pos1);
 				}
-				else if (count == (int)RingSector.RingID.RING2)
+				else if (count == OrbitronGame.RING_SECTOR_C)
 				{
 					ring_sector.SetAmbientAudioPosition(horiz_pos2);
 				}
@@ -186,7 +186,7 @@ namespace Orbitron
 
 		public override void GameEnd()
 		{
-			for (int i = 0; i < (int)RingSector.RingID.COUNT; i++)
+			for (int i = 0; i < OrbitronGame.MAX_SECTORS; i++)
 			{
 				mRingSectors[i].GameEnd();
 			}
@@ -202,7 +202,7 @@ namespace Orbitron
 
 		public void UpdateSectorAudio()
 		{
-			for (int i = 0; i < (int)RingSector.RingID.COUNT; i++)
+			for (int i = 0; i < OrbitronGame.MAX_SECTORS; i++)
 			{
 				mRingSectors[i].UpdateSectorAudio();
 			}
@@ -298,7 +298,7 @@ namespace Orbitron
 		{
 			int total = 0;
 
-			for (int count = 0; count < (int)RingSector.RingID.COUNT; count++)
+			for (int count = 0; count < OrbitronGame.MAX_SECTORS; count++)
 			{
 				if (OrbitronGame.IsRingSectorDead(count))
 				{

@@ -608,7 +608,7 @@ namespace Orbitron
 			float xPos = 0.0f;
 			float yPos = this.OrbitronGame.CalculateVerticalScreenPositionBasedOnResolution((float)489 + 37);
 
-			Color color2 = new Color(255, 255, 255, (byte)mShipInfoTransparency);
+			Color color2 = new Color(255, 255, 255, (int)(byte)mShipInfoTransparency);
 
 			screen_width = tmp_texture.Width;
 			if (this.OrbitronGame.gScreenSize_Width > 1280 && this.OrbitronGame.gScreenSize_Width < 1920)
