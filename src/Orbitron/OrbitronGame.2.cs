@@ -9,10 +9,7 @@ using Microsoft.Xna.Framework.Media;
 
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Lights;
-using SynapseGaming.LightingSystem.Physics;
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Effects;
 
 using System.Diagnostics;
 using System.Threading;             // Needed for multi-threading (Background Thread)
@@ -332,8 +329,9 @@ namespace Orbitron
         {
             // Set Your Aspect Format Here
             mLETTERBOXING_AspectRatio = 16.0f / 9.0f;
-            if (GraphicsDevice.Viewport.AspectRatio >= 1.7 ||
-                (GraphicsDevice.Viewport.AspectRatio >= 1.6 && GraphicsDevice.Viewport.AspectRatio < 1.65))
+            float viewport_aspect_ratio = (float)gScreenSize_Width / gScreenSize_Height;
+            if (viewport_aspect_ratio >= 1.7 ||
+                (viewport_aspect_ratio >= 1.6 && viewport_aspect_ratio < 1.65))
             {
                 // Don't letterbox
                 mLETTERBOXING_LetterboxingRequired = false;
@@ -349,7 +347,7 @@ namespace Orbitron
             int desiredWidth = (int)(gScreenSize_Width / mLETTERBOXING_AspectRatio + 0.5f);
             int desiredTop = (gScreenSize_Height / 2) - desiredWidth / 2;
 
-            float scaleX = GraphicsDevice.Viewport.AspectRatio / mLETTERBOXING_AspectRatio;
+            float scaleX = viewport_aspect_ratio / mLETTERBOXING_AspectRatio;
             Vector3 scale = new Vector3(1, scaleX, 1);
             Vector3 translation = new Vector3(0, desiredTop, 0);
 

@@ -14,21 +14,9 @@ using Microsoft.Xna.Framework.Net;
 using Color = Microsoft.Xna.Framework.Color;
 
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Editor.Default;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Lights;
 using SynapseGaming.LightingSystem.Shadows;
-using SynapseGaming.LightingSystem.Effects;
-using SynapseGaming.LightingSystem.Effects.ScreenEffects;
-using SynapseGaming.LightingSystem.Lighting;
-using SynapseGaming.LightingSystem.Processing;
-using SynapseGaming.LightingSystem.Geometry;
-using SynapseGaming.LightingSystem.Fog;
-using SynapseGaming.LightingSystem.Viewport;
-using SynapseGaming.LightingSystem.Animations;
-using SynapseGaming.LightingSystem.Input;
-using SynapseGaming.LightingSystem.Serialization;
 
 using DPSF;
 

@@ -1,31 +1,8 @@
 #region Using Directives
 using System;
 
-using SynapseGaming.LightingSystem;
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Cameras;
-using SynapseGaming.LightingSystem.Effects.Passes;
-using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Effects;
-using SynapseGaming.LightingSystem.GeometryAnalysis;
-using SynapseGaming.LightingSystem.Helpers;
-using SynapseGaming.LightingSystem.Input;
-using SynapseGaming.LightingSystem.Interior;
 using SynapseGaming.LightingSystem.Lights;
-using SynapseGaming.LightingSystem.Mathematics;
-using SynapseGaming.LightingSystem.Physics;
-using SynapseGaming.LightingSystem.Prefabs;
-using SynapseGaming.LightingSystem.Prefabs.Elements;
-using SynapseGaming.LightingSystem.Rendering.Dataflow;
-using SynapseGaming.LightingSystem.Rendering.LightingSchemes;
-using SynapseGaming.LightingSystem.Serialization;
-using SynapseGaming.LightingSystem.Serialization.Factories;
-using SynapseGaming.LightingSystem.Shadowing;
-using SynapseGaming.LightingSystem.Shadowing.ShadowPacks;
-using SynapseGaming.LightingSystem.Shadowing.ShadowPacks.ShadowTypes;
-using SynapseGaming.LightingSystem.Subsystems;
-using SynapseGaming.LightingSystem.Subsystems.Rendering;
-using SynapseGaming.LightingSystem.Subsystems.Texturing;
 using SynapseGaming.LightingSystem.Rendering;
 
 using Microsoft.Xna.Framework;

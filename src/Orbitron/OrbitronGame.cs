@@ -13,9 +13,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SynapseGaming.LightingSystem;
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Effects;
 using SynapseGaming.LightingSystem.Lights;
 using SynapseGaming.LightingSystem.Rendering;
 

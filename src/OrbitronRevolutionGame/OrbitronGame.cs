@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.Net;
 // Mark: SunBurn
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGaming.LightingSystem.Effects;
-using SynapseGaming.LightingSystem.Effects.Deferred;
 
 namespace Orbitron
 {

@@ -12,12 +12,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGaming.LightingSystem.Effects;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Lights;
 using SynapseGaming.LightingSystem.Shadows;
-using SynapseGaming.LightingSystem.Physics;
-using SynapseGaming.LightingSystem.Effects.Passes;
 
 using DPSF;
 
@@ -27,7 +24,6 @@ using DPSF;
 #region Additional Using Statements
 
 using Microsoft.Xna.Framework.Net;
-using SynapseGaming.LightingSystem.Editor.Preview;
 
 #endregion
 

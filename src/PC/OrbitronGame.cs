@@ -10,11 +10,7 @@ using EasyStorage;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Shadows;
-using SynapseGaming.LightingSystem.Effects.Passes;
-using SynapseGaming.LightingSystem.Effects;
 using SynapseGaming.LightingSystem.Lights;
-using SynapseGaming.LightingSystem.Culling;
-using SynapseGaming.LightingSystem.Helper;
 
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SynapseGaming.LightingSystem.Cameras;
 using System.IO;
 
 using Microsoft.Xna.Framework.Input;

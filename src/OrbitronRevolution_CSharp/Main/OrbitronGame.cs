@@ -10,10 +10,6 @@ using Microsoft.Xna.Framework.Net;
 
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGaming.LightingSystem.Effects;
-using SynapseGaming.LightingSystem.Effects.Deferred;
-using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Helpers;
 
 
 using DPSF.ParticleSystems;

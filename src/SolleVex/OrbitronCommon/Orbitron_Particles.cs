@@ -8,18 +8,9 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Effects;
-using SynapseGaming.LightingSystem.Effects.Passes;
-using SynapseGaming.LightingSystem.Editor.BlueprintInterfaces;
-using SynapseGaming.LightingSystem.Editor.Blueprints;
-using SynapseGaming.LightingSystem.Core.Visibility;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Shadows;
 using SynapseGaming.LightingSystem.Lights;
-using SynapseGaming.LightingSystem.Modifiers;
-using SynapseGaming.LightingSystem.Geometry;
-using SynapseGaming.LightingSystem.Debug;
 
 using DPSF;
 using DPSF.ParticleSystems;

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Media;
 
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Lights;
-using SynapseGaming.LightingSystem.Shaders;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Shadows;
 
