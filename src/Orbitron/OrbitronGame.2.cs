@@ -38,7 +38,7 @@ namespace Orbitron
         public tUserPreferences mUserPreferences = new tUserPreferences();
 
         // We Use This To See How Long the User Has Played Since They Started Playing Trial Mode
-        System.Diagnostics.Stopwatch mTrialModeTimer = new Stopwatch();
+        internal System.Diagnostics.Stopwatch mTrialModeTimer = new Stopwatch();
 
 
         // Various Camera Variables

@@ -182,7 +182,10 @@ namespace Orbitron
             GraphicsDevice.Clear(msBACKGROUND_COLOR);
             mLoadingScreen_BackgroundThread = new Thread(new ThreadStart(BackgroundWorkerThread));
             mLoadingScreen_BackgroundThreadExit = new ManualResetEvent(false);
-            mLoadingScreen_GraphicsDevice = GraphicsDevice;
+            // MonoGame's GL device draws on the UI thread only (elsewhere it throws and leaves
+            // mcSpriteBatch begun): the loading thread gets no device; the screens put a
+            // loading frame on screen before they load
+            mLoadingScreen_GraphicsDevice = null;
 
 
             if (mLoadingScreen_BackgroundThread != null)

@@ -119,7 +119,7 @@ namespace Orbitron
         //
         // Trial info:
         //
-        private const int TRIAL_TIME_MINUTES = 8;
+        public const int TRIAL_TIME_MINUTES = 8;
         public const int NUM_SECONDS_BEFORE_TRIAL_ENDS_TO_BRING_UP_NAG_SCREEN = 15;
 
         public const int GAME_MODE_COUNTDOWN_MAX_TIME = 3;
