@@ -370,6 +370,9 @@ namespace Orbitron
         {
             // Let The Platform Decide What Happens To The Render Target's Data
             e.GraphicsDeviceInformation.PresentationParameters.RenderTargetUsage = RenderTargetUsage.PlatformContents;
+
+            // MonoGame asks for 32 samples before the device exists (XNA took the adapter's best): ask for 4
+            e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = Math.Min(e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount, 4);
         }
 
 

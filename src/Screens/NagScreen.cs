@@ -148,7 +148,8 @@ namespace Orbitron
         {
             UpdatePromptTransparency(game_time);
 
-            // the trial time has run out: the game ends
+            // the trial time has run out: the game ends (EXIT_GAME's fade would
+            // not run while the nag screen holds the game)
             if (this.OrbitronGame.IsTrialMode() && GetTrialTimeLeft() <= TimeSpan.Zero)
             {
                 this.OrbitronGame.Exit();
@@ -218,17 +219,18 @@ namespace Orbitron
             string prompt = "CONTINUE";
             if (IsEndOfTrial())
             {
-                title = "THE ORBITRON: REVOLUTION TRIAL IS OVER";
+                title = "THE ORBITRON: REVOLUTION TRIAL IS ENDING";
                 time_line = "THE GAME ENDS IN " + time_left_string;
                 prompt = "EXIT";
             }
-            if (this.OrbitronGame.mUserIsEnteringGameWithKeyboard)
+            GamePadState gamepad_state = GamePad.GetState(this.OrbitronGame.GetPlayerIndex());
+            if (gamepad_state.IsConnected)
             {
-                prompt = "PRESS ENTER TO " + prompt;
+                prompt = "PRESS A OR ENTER TO " + prompt;
             }
             else
             {
-                prompt = "PRESS A TO " + prompt;
+                prompt = "PRESS ENTER TO " + prompt;
             }
 
             float y_pos = mTextStartYPos;

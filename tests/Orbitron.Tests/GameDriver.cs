@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+using Orbitron;
+
+namespace Orbitron.Tests
+{
+    // Starts the real game as Program does and drives it frame by frame; keys are pressed
+    // through MonoGame's own keyboard state, which the game reads every frame.
+    public sealed class GameDriver : IDisposable
+    {
+        const BindingFlags ALL = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        public OrbitronGame Game;
+        public string SaveFolder;
+
+        public GameDriver(string save_folder = null)
+        {
+            SaveFolder = save_folder ?? Path.Combine(Path.GetTempPath(), "orbitron-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(SaveFolder);
+            Environment.SetEnvironmentVariable("ORBITRON_SAVE_DIR", SaveFolder);
+            Game = new OrbitronGame();
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Game.RunOneFrame();
+            }
+        }
+
+        // Runs frames until the condition holds; fails after max_frames.
+        public void FramesUntil(Func<bool> condition, int max_frames = 2000)
+        {
+            for (int i = 0; i < max_frames; i++)
+            {
+                if (condition())
+                {
+                    return;
+                }
+                Game.RunOneFrame();
+            }
+            throw new TimeoutException("condition not reached in " + max_frames + " frames");
+        }
+
+        public void Press(Keys key, int hold_frames = 2)
+        {
+            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", ALL).GetValue(null);
+            keys.Add(key);
+            Frames(hold_frames);
+            keys.Remove(key);
+            Frames(2);
+        }
+
+        public static T Get<T>(object target, string name)
+        {
+            Type type = target as Type ?? target.GetType();
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, ALL);
+                if (field != null)
+                {
+                    return (T)field.GetValue(target is Type ? null : target);
+                }
+            }
+            throw new MissingFieldException(name);
+        }
+
+        public T Get<T>(string name)
+        {
+            return Get<T>(Game, name);
+        }
+
+        public static void Set(object target, string name, object value)
+        {
+            Type type = target.GetType();
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, ALL);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(name);
+        }
+
+        internal MainMenu Menu
+        {
+            get { return Get<MainMenu>("mMainMenu"); }
+        }
+
+        // From the start to the main menu's entries, as a player gets there: splash screens, then Enter.
+        public void StartToMainMenu()
+        {
+            FramesUntil(() => Game.mGameState == OrbitronGame.Actions.GAMESTATE_MAIN_MENU && !Game.IsFadingToBlack(), 3000);
+            Frames(30);
+            Press(Keys.Enter);
+            FramesUntil(() => Menu.mState == MainMenu.Actions.MENU_FULL_MENU);
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+}
