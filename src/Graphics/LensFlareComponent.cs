@@ -117,7 +117,8 @@ namespace Orbitron
             }
             else
             {
-                projected = mViewport.Project(mLensFlarePos, mProjection, mView, Matrix.Identity);
+                // Positions are in the game's units: the scene draws them through the world matrix (a 0.1 scale)
+                projected = mViewport.Project(mLensFlarePos, mProjection, mView, mOrbitronGame.msWorldMatrix);
             }
 
             // Behind the camera, past the far plane or off the screen: nothing to see

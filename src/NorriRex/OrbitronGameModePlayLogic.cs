@@ -342,7 +342,7 @@ namespace Orbitron
 
                                     float shake_duration = 7.0f;
                                     float shake_magnitude = 3.0f;
-                                    this.OrbitronGame.DoCameraShake(shake_duration, shake_magnitude);
+                                    this.OrbitronGame.DoCameraShake(shake_magnitude, shake_duration);
                                     this.OrbitronGame.EnableMotionBlurOnRing();
 
                                     float vibrate_duration = 2.0f;

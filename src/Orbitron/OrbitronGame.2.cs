@@ -422,6 +422,10 @@ namespace Orbitron
         // ----------------------------------------------
         protected override void Initialize()
         {
+            // A Video Mode From The Registry Made The Device In The Constructor (ApplyChanges): XNA Applied The
+            // Settings Made After That (Full Screen, Depth Format, Multisampling) When The Game Ran, MonoGame Does Not
+            mGraphics.ApplyChanges();
+
             // Turn On Debugging Console In The Top Left Corner
             mSceneInterface.ShowConsole = true;
 

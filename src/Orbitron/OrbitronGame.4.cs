@@ -137,7 +137,6 @@ namespace Orbitron
             if (mGameState == Actions.GAMESTATE_MAIN_MENU)
             {
                 mMainMenu.Update(game_time);
-                mFadeToBlackSystem.Update(game_time);
                 base.Update(game_time);
                 return;
             }
@@ -803,6 +802,14 @@ namespace Orbitron
 
                 if (mcLeftStickWasInDeadZone)
                     mcWaitForLeftStickDeadZone = false;
+            }
+
+            //Open/Close The Debug Menu (F1 or the right stick click, which also closes it) once the game is loaded
+            if (mGlobalAssetsLoaded && (KeyWasJustPressed(Keys.F1) || ButtonWasJustPressed(Buttons.RightStick)))
+            {
+                mDebugMenu.Toggle();
+                FlushKeyboardAndController();
+                return;
             }
 
             #region KEYBOARD ONLY SHORTCUTS

@@ -538,7 +538,18 @@ namespace Orbitron
         //------------------------------------------------------------------------------
         private void ChangeFilter( int listIndex_gameMode )
         {
-            // Filter removed, selecting the current scoreboard no longer does anything...
+            // Everyone <-> Find Me (no friends list on PC); Find Me goes to the player's page
+            OrbitronGame.mcAudioManager.Play3DCue( "SND_UI_OptionSelection", OrbitronGame.GetAudioCameraObject() );
+            mCurrentScoreboardPage	= 0;
+            if( mFilterState == FilterActions.SCOREBOARD_FILTER_EVERYONE )
+            {
+                mFilterState	= FilterActions.SCOREBOARD_FILTER_FIND_ME;
+                UpdateFilteredList_FINDME( listIndex_gameMode );
+            }
+            else
+            {
+                mFilterState	= FilterActions.SCOREBOARD_FILTER_EVERYONE;
+            }
         }
         //------------------------------------------------------------------------------
         private void ExitLargeScoreboards()
@@ -563,12 +574,12 @@ namespace Orbitron
             else if( mState == Actions.MENU_SUBMENU_GUARDIAN_SCOREBOARDS	&&
                      mFilterState == FilterActions.SCOREBOARD_FILTER_FIND_ME )
             {
-                listUpdateIndex = 2;
+                listUpdateIndex = 1;
             }
             else if( mState == Actions.MENU_SUBMENU_SURVIVAL_SCOREBOARDS	&&
                      mFilterState == FilterActions.SCOREBOARD_FILTER_FIND_ME )
             {
-                listUpdateIndex = 1;
+                listUpdateIndex = 2;
             }
 
             if( listUpdateIndex != -1 )
@@ -681,6 +692,15 @@ namespace Orbitron
                     int nextScrollItem_Offscreen				= GetPreviousScrollItem_Offscreen();
                     mRollingItems[nextScrollItem_Offscreen].mState		= eRollingItemsStates.ROLLING_STATE__SCROLLING_DOWN_TO_TOP_SLOT;
                     mRollingItems[nextScrollItem_Offscreen].mY_Position	= TEXTURE_POSITION_Y_TOP_TEXTURE_OFFSCREEN;
+                }
+                else if( OrbitronGame.KeyWasJustPressed( Keys.Enter ) || OrbitronGame.ButtonWasJustPressed( Buttons.A ) )
+                {
+                    // Open the selected board's list (14 a page)
+                    OrbitronGame.mcAudioManager.Play3DCue( "SND_UI_OptionSelection", OrbitronGame.GetAudioCameraObject() );
+                    mCurrentScoreboardPage	= 0;
+                    if( mCurrentItemSelected == eRollingItems.ITEM_1_GUARDIAN )			mState = Actions.MENU_SUBMENU_GUARDIAN_SCOREBOARDS;
+                    else if( mCurrentItemSelected == eRollingItems.ITEM_2_COUNTDOWN )	mState = Actions.MENU_SUBMENU_COUNTDOWN_SCOREBOARDS;
+                    else																mState = Actions.MENU_SUBMENU_SURVIVAL_SCOREBOARDS;
                 }
             }
 

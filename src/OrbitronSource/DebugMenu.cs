@@ -313,11 +313,13 @@ namespace Orbitron
                 }
                 else if (9 == mCurrentLineSelected)
                 {
+                    OrbitronGame.DEBUG_DeleteScoreFile();
+                    Toggle();
                 }
                 else if (10 == mCurrentLineSelected)
                 {
-                    // disabled - could break save file with
-                    // leading and trailing whitespace
+                    OrbitronGame.DEBUG_PopulateRandomScoreEntries();
+                    Toggle();
                 }
                 else if (11 == mCurrentLineSelected)
                 {

@@ -50,11 +50,13 @@ namespace Orbitron
                 }
             }
 
-            // no mode of the adapter fits (a small screen): offer the default
-            // resolution so that the game still starts
-            if (mVideoModes.Count == 0)
+            // the game starts in the default resolution: offer it also when no
+            // mode of the adapter is it (none fits, or a display without it),
+            // so that the mode at boot is the one the game runs in
+            DisplayMode default_mode = CreateDisplayMode(OrbitronGame.DEFAULT_SCREEN_SIZE_HORIZONTAL, OrbitronGame.DEFAULT_SCREEN_SIZE_VERTICAL);
+            if (mVideoModes.Contains(default_mode) == false)
             {
-                mVideoModes.Add(CreateDisplayMode(OrbitronGame.DEFAULT_SCREEN_SIZE_HORIZONTAL, OrbitronGame.DEFAULT_SCREEN_SIZE_VERTICAL));
+                mVideoModes.Add(default_mode);
             }
 
             mVideoModes.Sort(delegate(DisplayMode a, DisplayMode b)
@@ -66,8 +68,7 @@ namespace Orbitron
                 return a.Height.CompareTo(b.Height);
             });
 
-            // boot in the default resolution (the one the game starts with),
-            // or else in the smallest mode, the closest to it
+            // boot in the default resolution (the one the game starts with)
             mInitialVideoModeIdxAtBoot = 0;
             for (int i = 0; i < mVideoModes.Count; i++)
             {

@@ -42,7 +42,14 @@ namespace Orbitron
                         if (mRecons[i].IsValidTimeToDie())
                         {
                             PlayRandomExplosionEffect(mRecons[i]);
-                            mSpaceShip.mProjectiles[projectile_index].CollisionWithRecon(projectile_pos);
+                            if (!is_powershot)
+                            {
+                                mSpaceShip.mProjectiles[projectile_index].CollisionWithRecon(projectile_pos);
+                            }
+                            else
+                            {
+                                Do_EnemyDeath_Effect(projectile_pos, Color.Brown);
+                            }
                             mRecons[i].Disable();
                             AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_RECON, 1, recon_pos, mSpaceShip.mObjectToRingPosOffset, mRecons[i].mObjectToRingPosOffset, game_time);
                         }
@@ -65,7 +72,14 @@ namespace Orbitron
                         if (mFighters[i].IsValidTimeToDie())
                         {
                             PlayRandomExplosionEffect(mFighters[i]);
-                            mSpaceShip.mProjectiles[projectile_index].CollisionWithFighter(projectile_pos);
+                            if (!is_powershot)
+                            {
+                                mSpaceShip.mProjectiles[projectile_index].CollisionWithFighter(projectile_pos);
+                            }
+                            else
+                            {
+                                Do_EnemyDeath_Effect(projectile_pos, Color.Beige);
+                            }
                             mFighters[i].Disable();
                             AddPointsAndSpawnPowerCells(100, 1, fighter_pos, mSpaceShip.mObjectToRingPosOffset, mFighters[i].mObjectToRingPosOffset, game_time);
                         }
@@ -100,7 +114,14 @@ namespace Orbitron
                                 if (mScanners[i].IsValidTimeToDie())
                                 {
                                     PlayRandomExplosionEffect(mScanners[i]);
-                                    mSpaceShip.mProjectiles[projectile_index].CollisionWithScanner(projectile_pos);
+                                    if (!is_powershot)
+                                    {
+                                        mSpaceShip.mProjectiles[projectile_index].CollisionWithScanner(projectile_pos);
+                                    }
+                                    else
+                                    {
+                                        Do_EnemyDeath_Effect(projectile_pos, Color.Beige);
+                                    }
                                     mScanners[i].Disable();
                                     AddPointsAndSpawnPowerCells(200, 2, scanner_pos, mSpaceShip.mObjectToRingPosOffset, mScanners[i].mObjectToRingPosOffset, game_time);
                                 }
@@ -215,7 +236,14 @@ namespace Orbitron
                         if (mScouts[i].IsValidTimeToDie())
                         {
                             PlayRandomExplosionEffect(mScouts[i]);
-                            mSpaceShip.mProjectiles[projectile_index].CollisionWithScout(projectile_pos);
+                            if (!is_powershot)
+                            {
+                                mSpaceShip.mProjectiles[projectile_index].CollisionWithScout(projectile_pos);
+                            }
+                            else
+                            {
+                                Do_EnemyDeath_Effect(projectile_pos, Color.Green);
+                            }
                             mScouts[i].Disable();
                             AddPointsAndSpawnPowerCells(50, 1, scout_pos, mSpaceShip.mObjectToRingPosOffset, mScouts[i].mObjectToRingPosOffset, game_time);
                         }
@@ -238,7 +266,14 @@ namespace Orbitron
                         if (mAtoms[i].IsValidTimeToDie())
                         {
                             PlayRandomExplosionEffect(mAtoms[i]);
-                            mSpaceShip.mProjectiles[projectile_index].CollisionWithAtom(projectile_pos);
+                            if (!is_powershot)
+                            {
+                                mSpaceShip.mProjectiles[projectile_index].CollisionWithAtom(projectile_pos);
+                            }
+                            else
+                            {
+                                Do_EnemyDeath_Effect(projectile_pos, Color.Red);
+                            }
                             mAtoms[i].Disable();
                             AddPointsAndSpawnPowerCells(100, 1, atom_pos, mSpaceShip.mObjectToRingPosOffset, mAtoms[i].mObjectToRingPosOffset, game_time);
 
@@ -281,7 +316,14 @@ namespace Orbitron
                         if (mQuarks[i].IsValidTimeToDie())
                         {
                             PlayRandomExplosionEffect(mQuarks[i]);
-                            mSpaceShip.mProjectiles[projectile_index].CollisionWithQuark(projectile_pos);
+                            if (!is_powershot)
+                            {
+                                mSpaceShip.mProjectiles[projectile_index].CollisionWithQuark(projectile_pos);
+                            }
+                            else
+                            {
+                                Do_EnemyDeath_Effect(projectile_pos, Color.Red);
+                            }
                             mQuarks[i].Disable();
                             AddPointsAndSpawnPowerCells(50, 1, quark_pos, mSpaceShip.mObjectToRingPosOffset, mQuarks[i].mObjectToRingPosOffset, game_time);
                         }

@@ -16,6 +16,7 @@ namespace Microsoft.Win32
     public class RegistryKey
     {
         private static Dictionary<string, object> mValues;
+        private static string mValuesFilePath;
         private readonly string mPath;
 
         internal RegistryKey(string path)
@@ -73,8 +74,10 @@ namespace Microsoft.Win32
         {
             get
             {
-                if (mValues == null)
+                // read again when the file is another one (the folder's variable changed)
+                if (mValues == null || mValuesFilePath != FilePath)
                 {
+                    mValuesFilePath = FilePath;
                     mValues = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                     if (File.Exists(FilePath))
                     {

@@ -201,7 +201,10 @@ namespace Orbitron
 
             if ((this.OrbitronGame.KeyWasJustPressed(Keys.Escape) == false))
             {
-                this.OrbitronGame.ButtonWasJustPressed(Buttons.Start);
+                if (this.OrbitronGame.ButtonWasJustPressed(Buttons.Start))
+                {
+                    this.OrbitronGame.TogglePauseMenu();
+                }
             }
 
             if ((this.OrbitronGame.KeyWasJustPressed(Keys.Escape) == true) ||

@@ -255,7 +255,7 @@ namespace Orbitron
 
 						float time = 5.0f;
 						float intensity = .75f;
-						OrbitronGame.DoCameraShake(time, intensity);
+						OrbitronGame.DoCameraShake(intensity, time);
 
 						
 						time = 1.0f;

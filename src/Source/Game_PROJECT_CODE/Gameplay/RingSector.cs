@@ -176,7 +176,7 @@ namespace Orbitron
                     float cameraShakeInMilliSecs = 0.75f;
                     OrbitronGame.DoCameraShake(magnitude, cameraShakeInMilliSecs);
                     float gamepadVibrationLeft = 1.0f, gamepadVibrationRight = 0.6f, duration = 0.6f;
-                    OrbitronGame.SetGamePadVibration(gamepadVibrationLeft, gamepadVibrationRight, duration);
+                    OrbitronGame.SetGamePadVibration(duration, gamepadVibrationLeft, gamepadVibrationRight);
                     return true;
                 }
             }
