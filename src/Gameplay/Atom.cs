@@ -101,7 +101,7 @@ namespace Orbitron
         // *
         public void BreakApart(GameTime game_time, float atoms_ring_offset_pos)
         {
-            OrbitronGame.SpawnQuarks(game_time, Position, atoms_ring_offset_pos, mSpin);
+            OrbitronGame.SpawnQuarks(game_time, mPositionWhenDisabled, atoms_ring_offset_pos, mSpin);
         }
 
         private void SetupAtom(GameTime game_time)

@@ -43,7 +43,7 @@ namespace Orbitron.Tests
                 }
                 Game.RunOneFrame();
             }
-            throw new TimeoutException("condition not reached in " + max_frames + " frames");
+            throw new TimeoutException("condition not reached in " + max_frames + " frames; " + Game.mGameState + " " + Menu.mState + " fade=" + Game.IsFadeToBlackSystemActive() + " pause=" + Game.IsPauseMenuActive());
         }
 
         public void Press(Keys key, int hold_frames = 2)

@@ -190,7 +190,7 @@ namespace Orbitron.Tests
             driver.Press(Keys.Enter);
             Assert.True(driver.Game.IsCountdownGameMode());
             LoadingScreen loading = GameDriver.Get<LoadingScreen>(driver.Menu, "mLoadingScreen");
-            driver.FramesUntil(() => GameDriver.Get<LoadingScreen.Actions>(loading, "mState") == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE, 3000);
+            driver.FramesUntil(() => GameDriver.Get<LoadingScreen.Actions>(loading, "mState") == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE && !driver.Game.IsFadeToBlackSystemActive(), 3000);
             driver.Press(Keys.Enter);
             driver.FramesUntil(() => driver.Game.mGameState == OrbitronGame.Actions.GAMESTATE_SHIP_SELECT_MENU && !driver.Game.IsFadeToBlackSystemActive(), 3000);
             driver.Press(Keys.Enter);

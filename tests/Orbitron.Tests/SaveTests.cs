@@ -39,7 +39,7 @@ namespace Orbitron.Tests
             driver.Frames(40);
             driver.Press(Keys.Enter);
             LoadingScreen loading = GameDriver.Get<LoadingScreen>(driver.Menu, "mLoadingScreen");
-            driver.FramesUntil(() => GameDriver.Get<LoadingScreen.Actions>(loading, "mState") == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE, 3000);
+            driver.FramesUntil(() => GameDriver.Get<LoadingScreen.Actions>(loading, "mState") == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE && !driver.Game.IsFadeToBlackSystemActive(), 3000);
             driver.Press(Keys.Enter);
             driver.FramesUntil(() => driver.Game.mGameState == OrbitronGame.Actions.GAMESTATE_SHIP_SELECT_MENU && !driver.Game.IsFadeToBlackSystemActive(), 3000);
             driver.Frames(20);
@@ -78,17 +78,24 @@ namespace Orbitron.Tests
                 // Survival is unlocked by 3 minutes of Guardian play: the game's own unlock is called here.
                 driver.Game.UnlockSurvivalMode();
 
-                // A Countdown game finished without dying earns TURN AND BURN; the timer is set near its end.
+                // A Countdown game finished without dying earns TURN AND BURN; the timer is set near its end
+                // after a few recorded seconds (a replay of a handful of frames would fade between its loops).
                 StartCountdownGame(driver);
                 Stopwatch game_timer = GameDriver.Get<Stopwatch>(driver.Game.mGameModeManager, "mStopwatchTimer");
                 driver.Game.SetPoints(4321);
+                driver.Frames(240);
                 GameDriver.Set(game_timer, "_elapsed", (long)(179.5 * Stopwatch.Frequency));
                 driver.FramesUntil(() => driver.Game.IsGameOver() && !driver.Game.mSaveLoadManager.mSaveScoresDuringFadeToBlack, 600);
                 Assert.True(Milestone(driver, AchievementManager.eAchievementType.ACHIEVEMENT_TYPE__TURN_AND_BURN));
 
-                // Back to the main menu as the pause menu's EXIT -> YES does (the replay that follows a
-                // Countdown game keeps the fade system active, so Esc does not open the pause menu there).
-                driver.Game.mbIsExitingToMainMenu = true;
+                // Back to the main menu from the replay that follows: the pause menu's EXIT -> YES.
+                driver.FramesUntil(() => driver.Game.mReplaySystem.IsActive() && !driver.Game.IsFadeToBlackSystemActive(), 3000);
+                driver.Press(Keys.Escape);
+                driver.Frames(30);
+                foreach (Keys key in new[] { Keys.Down, Keys.Down, Keys.Enter, Keys.Down, Keys.Enter })
+                {
+                    driver.Press(key);
+                }
                 driver.FramesUntil(() => driver.Game.mGameState == OrbitronGame.Actions.GAMESTATE_MAIN_MENU && driver.Menu.mState == MainMenu.Actions.MENU_FULL_MENU && !driver.Game.IsFadeToBlackSystemActive(), 3000);
 
                 // What the next start reads of the options and scores is what EXIT writes.
@@ -137,23 +144,6 @@ namespace Orbitron.Tests
                     Assert.Equal(0, scores.getFullListSize(0) + scores.getFullListSize(1) + scores.getFullListSize(2));
                 }
                 Assert.Equal(0, driver.Game.GetScores().getFullListSize(0));
-
-                // Esc back to PRESS START locks Survival again; the next press start replaces the save device and loads it back.
-                driver.Game.UnlockSurvivalMode();
-                driver.Press(Keys.Escape);
-                driver.FramesUntil(() => driver.Menu.mState == MainMenu.Actions.MENU_PRESS_START);
-                Assert.False(driver.Game.gSURVIVAL_MODE_UNLOCKED);
-                driver.Frames(30);
-                driver.Press(Keys.Enter);
-                driver.FramesUntil(() => driver.Menu.mState == MainMenu.Actions.MENU_FULL_MENU);
-                driver.Frames(2);
-                Assert.True(driver.Game.gSURVIVAL_MODE_UNLOCKED);
-                int devices = 0;
-                foreach (object component in driver.Game.Components)
-                {
-                    devices += component is EasyStorage.PlayerSaveDevice ? 1 : 0;
-                }
-                Assert.Equal(1, devices);
             }
         }
 

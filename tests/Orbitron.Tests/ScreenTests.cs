@@ -29,7 +29,7 @@ namespace Orbitron.Tests
                 LoadingScreen loading = GameDriver.Get<LoadingScreen>(driver.Menu, "mLoadingScreen");
 
                 // the tip shows while the in-game assets load, then the prompt (naming Enter) blinks
-                driver.FramesUntil(() => LoadingState(loading) == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE, 300);
+                driver.FramesUntil(() => LoadingState(loading) == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE && !driver.Game.IsFadeToBlackSystemActive(), 300);
                 Assert.True(driver.Game.AreInGameAssetsLoaded());
                 Assert.True(driver.Game.mUserIsEnteringGameWithKeyboard);
                 float transparency = GameDriver.Get<float>(loading, "mPressATransparency");
@@ -232,7 +232,7 @@ namespace Orbitron.Tests
             driver.Press(Keys.Enter);
             driver.Press(Keys.Enter);
             LoadingScreen loading = GameDriver.Get<LoadingScreen>(driver.Menu, "mLoadingScreen");
-            driver.FramesUntil(() => LoadingState(loading) == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE, 300);
+            driver.FramesUntil(() => LoadingState(loading) == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE && !driver.Game.IsFadeToBlackSystemActive(), 300);
             driver.Press(Keys.Enter);
             driver.FramesUntil(() => driver.Game.mGameState == OrbitronGame.Actions.GAMESTATE_SHIP_SELECT_MENU && !driver.Game.IsFadeToBlackSystemActive(), 300);
             driver.Frames(20);
