@@ -103,6 +103,30 @@ namespace Orbitron.Tests
             FramesUntil(() => Menu.mState == MainMenu.Actions.MENU_FULL_MENU);
         }
 
+        // From the main menu's entries: START GAME, the mode modes_down below GUARDIAN, the loading screen and the
+        // ship select into the game, as a player does.
+        public void StartGameFromMainMenu(int modes_down)
+        {
+            Press(Keys.Enter);
+            FramesUntil(() => Menu.mState == MainMenu.Actions.MENU_SUBMENU_GAMEMODES);
+            Frames(40);
+            for (int i = 0; i < modes_down; i++)
+            {
+                Press(Keys.Down);
+                Frames(40);
+            }
+            Press(Keys.Enter);
+            LoadingScreen loading = Get<LoadingScreen>(Menu, "mLoadingScreen");
+            FramesUntil(() => Get<LoadingScreen.Actions>(loading, "mState") == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE && !Game.IsFadeToBlackSystemActive(), 3000);
+            Press(Keys.Enter);
+            FramesUntil(() => Game.mGameState == OrbitronGame.Actions.GAMESTATE_SHIP_SELECT_MENU && !Game.IsFadeToBlackSystemActive(), 3000);
+            Frames(20);
+            Press(Keys.Enter);
+            Frames(20);
+            Press(Keys.Enter);
+            FramesUntil(() => Game.mGameState == OrbitronGame.Actions.GAMESTATE_GAME && !Game.IsFadeToBlackSystemActive(), 3000);
+        }
+
         public void Dispose()
         {
             Game.Dispose();

@@ -172,19 +172,7 @@ namespace Orbitron.Tests
         static OrbitronGame StartGuardianGame(GameDriver driver)
         {
             driver.StartToMainMenu();
-            driver.Press(Keys.Enter);
-            driver.FramesUntil(() => driver.Menu.mState == MainMenu.Actions.MENU_SUBMENU_GAMEMODES);
-            driver.Frames(40);
-            driver.Press(Keys.Enter);
-            LoadingScreen loading = GameDriver.Get<LoadingScreen>(driver.Menu, "mLoadingScreen");
-            driver.FramesUntil(() => GameDriver.Get<LoadingScreen.Actions>(loading, "mState") == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE && !driver.Game.IsFadeToBlackSystemActive(), 3000);
-            driver.Press(Keys.Enter);
-            driver.FramesUntil(() => driver.Game.mGameState == OrbitronGame.Actions.GAMESTATE_SHIP_SELECT_MENU && !driver.Game.IsFadeToBlackSystemActive(), 3000);
-            driver.Frames(20);
-            driver.Press(Keys.Enter);
-            driver.Frames(20);
-            driver.Press(Keys.Enter);
-            driver.FramesUntil(() => driver.Game.mGameState == OrbitronGame.Actions.GAMESTATE_GAME && !driver.Game.IsFadeToBlackSystemActive(), 3000);
+            driver.StartGameFromMainMenu(0);
             Assert.True(driver.Game.IsGuardianMode());
             return driver.Game;
         }

@@ -29,26 +29,6 @@ namespace Orbitron.Tests
             return page[0] == null ? 0 : page[0].Score;
         }
 
-        // START GAME -> COUNTDOWN -> loading screen -> ship select -> playing, as a player does.
-        static void StartCountdownGame(GameDriver driver)
-        {
-            driver.Press(Keys.Enter);
-            driver.FramesUntil(() => driver.Menu.mState == MainMenu.Actions.MENU_SUBMENU_GAMEMODES);
-            driver.Frames(40);
-            driver.Press(Keys.Down);
-            driver.Frames(40);
-            driver.Press(Keys.Enter);
-            LoadingScreen loading = GameDriver.Get<LoadingScreen>(driver.Menu, "mLoadingScreen");
-            driver.FramesUntil(() => GameDriver.Get<LoadingScreen.Actions>(loading, "mState") == LoadingScreen.Actions.LOADING_PRESS_A_TO_CONTINUE && !driver.Game.IsFadeToBlackSystemActive(), 3000);
-            driver.Press(Keys.Enter);
-            driver.FramesUntil(() => driver.Game.mGameState == OrbitronGame.Actions.GAMESTATE_SHIP_SELECT_MENU && !driver.Game.IsFadeToBlackSystemActive(), 3000);
-            driver.Frames(20);
-            driver.Press(Keys.Enter);
-            driver.Frames(20);
-            driver.Press(Keys.Enter);
-            driver.FramesUntil(() => driver.Game.mGameState == OrbitronGame.Actions.GAMESTATE_GAME && !driver.Game.IsFadeToBlackSystemActive(), 3000);
-        }
-
         [Fact]
         public void VolumesUnlockMilestoneAndScoresSurviveQuitViaExitAndRestart()
         {
@@ -80,7 +60,7 @@ namespace Orbitron.Tests
 
                 // A Countdown game finished without dying earns TURN AND BURN; the timer is set near its end
                 // after a few recorded seconds (a replay of a handful of frames would fade between its loops).
-                StartCountdownGame(driver);
+                driver.StartGameFromMainMenu(1);
                 Stopwatch game_timer = GameDriver.Get<Stopwatch>(driver.Game.mGameModeManager, "mStopwatchTimer");
                 driver.Game.SetPoints(4321);
                 driver.Frames(240);
