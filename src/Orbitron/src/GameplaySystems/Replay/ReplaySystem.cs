@@ -512,7 +512,7 @@ namespace Orbitron
 
                 for (int j = 0; j < ReplayData.NUM_PROJECTILES_PER_SCANNER; ++j)
                 {
-                    int full_scanner_index = i + j;
+                    int full_scanner_index = i * ReplayData.NUM_PROJECTILES_PER_SCANNER + j;
                     
                     mReplayData[mCurrentFrameInBuffer].mScannerProjectileData[full_scanner_index].mVisibility = OrbitronGame.GetScannerProjectileVisibility(i, j);
                     mReplayData[mCurrentFrameInBuffer].mScannerProjectileData[full_scanner_index].mScannerProjectile_Pos = OrbitronGame.GetScannerProjectilePos(i, j);
@@ -581,11 +581,14 @@ namespace Orbitron
             if (mCurrentFrameInBuffer >= MAX_REPLAY_BUFFERSIZE)
             {
                 // We are past the end of our buffer
-                // Shift all elements up by one and reset overall counter to end of our buffer
+                // Shift all elements up by one, reuse the oldest frame at the end, and reset overall counter to end of our buffer
+                ReplayData oldest_frame = mReplayData[0];
                 for (i = 0; i < MAX_REPLAY_BUFFERSIZE-1; ++i)
                 {
                     mReplayData[i] = mReplayData[i + 1];
                 }
+                oldest_frame.Init();
+                mReplayData[MAX_REPLAY_BUFFERSIZE - 1] = oldest_frame;
 
                 mCurrentFrameInBuffer = MAX_REPLAY_BUFFERSIZE - 1;
                 mLastValidRecordedFrame = MAX_REPLAY_BUFFERSIZE - 1;
@@ -821,7 +824,7 @@ namespace Orbitron
 
                     for (int j = 0; j < ReplayData.NUM_PROJECTILES_PER_SCANNER; ++j)
                     {
-                        int full_scanner_index = i + j;
+                        int full_scanner_index = i * ReplayData.NUM_PROJECTILES_PER_SCANNER + j;
 
                         vis = mReplayData[record_frame].mScannerProjectileData[full_scanner_index].mVisibility;
                         OrbitronGame.SetScannerProjectileVisibility(i, j, vis);
@@ -1915,21 +1918,21 @@ namespace Orbitron
 
         public ObjectVisibility GetScannerProjectileVisibility(int index, int projectile_index)
         {
-            projectile_index = index + projectile_index;
+            projectile_index = index * ReplayData.NUM_PROJECTILES_PER_SCANNER + projectile_index;
 
             return mReplayData[GetBufferIndex()].mScannerProjectileData[projectile_index].mVisibility;
         }
 
         public Vector3 GetScannerProjectilePos(int index, int projectile_index)
         {
-            projectile_index = index + projectile_index;
+            projectile_index = index * ReplayData.NUM_PROJECTILES_PER_SCANNER + projectile_index;
 
             return mReplayData[GetBufferIndex()].mScannerProjectileData[projectile_index].mScannerProjectile_Pos;
         }
 
         public Matrix GetScannerProjectileRot(int index, int projectile_index)
         {
-            projectile_index = index + projectile_index;
+            projectile_index = index * ReplayData.NUM_PROJECTILES_PER_SCANNER + projectile_index;
 
             return mReplayData[GetBufferIndex()].mScannerProjectileData[projectile_index].mScannerProjectile_Rot;
         }
