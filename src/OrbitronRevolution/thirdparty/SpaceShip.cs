@@ -1353,7 +1353,7 @@ namespace Orbitron
             {
                 mTurboActiveTimer = mTurboActiveTimer.Add(game_time.ElapsedGameTime);
 
-                if (mTurboActiveTimer.Milliseconds > OrbitronGame.GetFrameBasedTimer(game_time, TURBO_TIME_REQUIRED_PER_POWER_CELL_USAGE))
+                if (mTurboActiveTimer.TotalMilliseconds > OrbitronGame.GetFrameBasedTimer(game_time, TURBO_TIME_REQUIRED_PER_POWER_CELL_USAGE))
                 {
                     mTurboActiveTimer = TimeSpan.FromSeconds(0);
                     UsePowerCellsToMaintainTurbo(game_time);
