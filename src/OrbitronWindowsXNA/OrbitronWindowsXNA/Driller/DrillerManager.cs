@@ -328,7 +328,7 @@ namespace Orbitron
 					if (!OrbitronGame.IsRingSectorDead(count))
 					{
 						if (count != mLastDrillerToDie ||
-							(count == mLastDrillerToDie && OrbitronGame.GetNumSectorsDead() == OrbitronGame.MAX_SECTORS))
+							(count == mLastDrillerToDie && OrbitronGame.GetNumSectorsDead() == OrbitronGame.MAX_SECTORS - 1))
 						{
 							float radians = mDrillers[count].mObjectToRingPosOffset;
 							float handled = OrbitronGame.HandlePositionOffsetAroundRingWrapping(radians);
