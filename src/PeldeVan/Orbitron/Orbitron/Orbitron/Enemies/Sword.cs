@@ -172,7 +172,6 @@ namespace Orbitron
         }
         void CalculateRotation(GameTime game_time, SceneObject ringworld)
         {
-            mObjectToRingPosOffset += mHorizontalMovementSpeed;
             RenderableMesh mesh = SceneObject.RenderableMeshes[0];
             Matrix ring_world_matrix =
                 Matrix.CreateTranslation(Position);
