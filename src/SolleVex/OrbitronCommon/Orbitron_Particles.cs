@@ -66,7 +66,7 @@ namespace Orbitron
                 //
                 //Record this particle event.
                 //
-                RecordParticleEvent(PARTICLE_EVENT_BLASTWAVE_ENEMY_KILLED, pos, color);
+                RecordParticleEvent(PARTICLE_EVENT_BLASTWAVE_ENEMY_KILLED, pos / 10.0f, color);
             }
 
 
@@ -97,7 +97,7 @@ namespace Orbitron
                 //
                 //Record this particle event.
                 //
-                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_EFFECT, pos, color);
+                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_EFFECT, pos / 10.0f, color);
 
 
 
@@ -112,7 +112,7 @@ namespace Orbitron
                 //
                 //Record this particle event.
                 //
-                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_EFFECT, pos, color);
+                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_EFFECT, pos / 10.0f, color);
             }
 
 
@@ -143,7 +143,7 @@ namespace Orbitron
                 //
                 //Record this particle event.
                 //
-                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_DEBRIS_EFFECT, pos, color);
+                RecordParticleEvent(PARTICLE_EVENT_EXPLOSION_DEBRIS_EFFECT, pos / 10.0f, color);
             }
 
 
@@ -353,7 +353,7 @@ namespace Orbitron
             //
             //Record this particle event.
             //
-            RecordParticleEvent(PARTICLE_EVENT_FLYING_SPARKS_EFFECT, pos, Color.White);
+            RecordParticleEvent(PARTICLE_EVENT_FLYING_SPARKS_EFFECT, pos * 10.0f, Color.White);
         }
 
 
