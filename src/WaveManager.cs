@@ -194,6 +194,7 @@ namespace Orbitron
 		public int[] mWaveObjects = new int[ MAX_WAVE_OBJECTS ];
 
 		private int mElapsedSeconds;
+		private int mShortenedMaxSeconds = -1;
 		private TimeSpan mSecondTracker = TimeSpan.FromSeconds( 0.0f );
 		private int mNumWaveObjects;
 		private float mSpawnDistanceNearTarget;
@@ -234,6 +235,7 @@ namespace Orbitron
 
 			mSecondTracker = TimeSpan.FromSeconds( 0.0f );
 			mElapsedSeconds = 0;
+			mShortenedMaxSeconds = -1;
 		}
 
 		private void InitWaveObjects()
@@ -325,28 +327,29 @@ namespace Orbitron
 					bool extend_wave = true;
 					if ( wave_arr_index == 0 )
 					{
-						if ( mElapsedSeconds < mWaveInfo_GuardianMode[ wave_arr_index, 0 ] + 1 )
+						if ( mElapsedSeconds < ( mShortenedMaxSeconds > -1 ? mShortenedMaxSeconds : mWaveInfo_GuardianMode[ wave_arr_index, 0 ] ) + 1 )
 							extend_wave = false;
 					}
 
 					if ( extend_wave )
 					{
-						int remaining_seconds = mWaveInfo_GuardianMode[ wave_arr_index, 0 ] - mElapsedSeconds;
+						int remaining_seconds = ( mShortenedMaxSeconds > -1 ? mShortenedMaxSeconds : mWaveInfo_GuardianMode[ wave_arr_index, 0 ] ) - mElapsedSeconds;
 						if ( remaining_seconds > 5 )
 						{
 							// Reset wave seconds so it ends 5 more seconds into the future
 							int new_wave_seconds = mElapsedSeconds + 5;
-							mWaveInfo_GuardianMode[ wave_arr_index, 0 ] = new_wave_seconds;
+							mShortenedMaxSeconds = new_wave_seconds;
 						}
 					}
 				}
 
 				// Time to start the next wave
-				int max_seconds = mWaveInfo_GuardianMode[ wave_arr_index, 0 ];
+				int max_seconds = ( mShortenedMaxSeconds > -1 ) ? mShortenedMaxSeconds : mWaveInfo_GuardianMode[ wave_arr_index, 0 ];
 				if ( mElapsedSeconds == max_seconds )
 				{
 					this.OrbitronGame.SendOutWaveEndMessage( game_time );
 					mElapsedSeconds = 0;
+					mShortenedMaxSeconds = -1;
 				}
 			}
 		}
@@ -369,21 +372,22 @@ namespace Orbitron
 				if ( this.OrbitronGame.GetNumActiveEnemies() < 1 )
 				{
 					// End this wave now
-					int remaining_seconds = mWaveInfo_SurvivalMode[ wave_arr_index, 0 ] - mElapsedSeconds;
+					int remaining_seconds = ( mShortenedMaxSeconds > -1 ? mShortenedMaxSeconds : mWaveInfo_SurvivalMode[ wave_arr_index, 0 ] ) - mElapsedSeconds;
 					if ( remaining_seconds > 0 )
 					{
 						// Reset wave max seconds so it ends at the current second
 						int new_wave_seconds = mElapsedSeconds;
-						mWaveInfo_SurvivalMode[ wave_arr_index, 0 ] = new_wave_seconds;
+						mShortenedMaxSeconds = new_wave_seconds;
 					}
 				}
 
 				// Time to start the next wave
-				int max_seconds = mWaveInfo_SurvivalMode[ wave_arr_index, 0 ];
+				int max_seconds = ( mShortenedMaxSeconds > -1 ) ? mShortenedMaxSeconds : mWaveInfo_SurvivalMode[ wave_arr_index, 0 ];
 				if ( mElapsedSeconds == max_seconds )
 				{
 					this.OrbitronGame.SendOutWaveEndMessage( game_time );
 					mElapsedSeconds = 0;
+					mShortenedMaxSeconds = -1;
 				}
 			}
 		}
