@@ -898,7 +898,7 @@ namespace Orbitron
 
             // Explicitly check for controllers 1 thru 4 to see if the presee Start button
             // Note: The first controller found becomes the controller used for menu selection
-            for (PlayerIndex loop_idx = PlayerIndex.One; loop_idx <= PlayerIndex.Three; loop_idx++)
+            for (PlayerIndex loop_idx = PlayerIndex.One; loop_idx <= PlayerIndex.Four; loop_idx++)
             {
                 GamePadState gamePadState = GamePad.GetState(loop_idx);
                 if (gamePadState.Buttons.Start == ButtonState.Pressed)
