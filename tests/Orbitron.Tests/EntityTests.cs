@@ -66,8 +66,21 @@ namespace Orbitron.Tests
                 float start_height = x5.Position.Y;
                 TimeSpan last_lifetime = TimeSpan.Zero;
                 float last_height = start_height;
+                // A sword stands still while it is invincible, then moves its speed once an update (the replay
+                // records a frame an update)
+                ObjectEntity sword = Active(driver, "mSwords")[0];
+                float sword_spawned_at = sword.mObjectToRingPosOffset;
+                int sword_moving_since = -1;
                 driver.FramesUntil(() =>
                 {
+                    if (sword.mInvincibileTimer > 0.0f)
+                    {
+                        Assert.Equal(sword_spawned_at, sword.mObjectToRingPosOffset);
+                    }
+                    else if (sword_moving_since < 0)
+                    {
+                        sword_moving_since = game.mReplaySystem.mCurrentFrameInBuffer;
+                    }
                     foreach (ObjectEntity atom in atoms)
                     {
                         Assert.True(atom.mInvincibileTimer >= 0.0f);
@@ -85,6 +98,9 @@ namespace Orbitron.Tests
                 Assert.True(last_height > start_height);
                 Assert.Equal(ObjectVisibility.None, x5.SceneObject.Visibility);
                 Assert.All(atoms, a => Assert.Equal(0.0f, a.mInvincibileTimer));
+                float sword_moved = sword.mObjectToRingPosOffset - sword_spawned_at;
+                int sword_updates = game.mReplaySystem.mCurrentFrameInBuffer - sword_moving_since;
+                Assert.InRange(sword_moved / (sword_updates * GameDriver.Get<float>(sword, "mHorizontalMovementSpeed")), 0.9f, 1.1f);
 
                 // They moved meanwhile, and the atoms drifted towards the ship
                 foreach (string list in ENEMY_LISTS)

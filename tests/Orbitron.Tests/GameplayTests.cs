@@ -411,6 +411,14 @@ namespace Orbitron.Tests
             Assert.True(G.IsSurvivalMode());
             Assert.Equal(1, Modes.GetShipsRemainingForSurvivalMode());
 
+            // a wave cleared early ends at once, in this game only: the next game's wave 1 keeps its full length
+            int[,] wave_table = GameDriver.Get<int[,]>(typeof(WaveManager), "mWaveInfo_SurvivalMode");
+            int wave_1_seconds = wave_table[0, 0];
+            D.FramesUntil(() => G.GetNumActiveEnemies() > 0, 300);
+            G.DestroyAllActiveEnemies(true, 0f, Vector3.Zero, 0f, false, false, FRAME);
+            D.FramesUntil(() => G.GetWave() == 2, 300);
+            Assert.Equal(wave_1_seconds, wave_table[0, 0]);
+
             D.FramesUntil(() => Ship.IsValidTimeToDie() || G.mPlayerIsDead, 300);
             if (!G.mPlayerIsDead)
             {

@@ -32,13 +32,18 @@ namespace Orbitron.Tests
 
                 // Play: the ship flies to the right; what is on screen is noted per recorded frame.
                 // SetPoints stands in for kills, which a few seconds of play don't bring.
+                // A ship death's effects and flying sparks are set off where the ship is (there are no kills yet)
                 Dictionary<int, Seen> seen = new Dictionary<int, Seen>();
+                Vector3 effects_at = Vector3.Zero;
                 HoldKey(Keys.Right);
                 for (int i = 0; i < 60; i++)
                 {
                     if (i == 30)
                     {
                         driver.Game.SetPoints(1500);
+                        effects_at = ship.Position;
+                        driver.Game.Do_ShipDeath_Effect(effects_at);
+                        driver.Game.DoFlyingSparksEffect(effects_at, Color.White);
                     }
                     driver.Frames(1);
                     seen[replay.mPreviousFrameInBuffer] = Look(driver, ship);
@@ -51,11 +56,21 @@ namespace Orbitron.Tests
                 Assert.True(driver.Game.IsGameOver());
                 Assert.Equal(ReplaySystem.Actions.REPLAY_PLAYING_FORWARD, replay.mState);
 
-                // The playback puts the ship and the enemies where they were, with the points and timer of then
+                // The playback puts the ship and the enemies where they were, with the points and timer of then,
+                // and the effects' particles where they were set off (particles are in a tenth of the game's units)
+                Assert.True(Vector3.Distance(effects_at, effects_at / 10.0f) > 1000.0f);
+                string[] effects = { "mcExplosionParticleSystem", "mcExplosionDebrisParticleSystem", "mcExplosionShockwaveParticleSystem", "mcFlyingSparksParticleSystem" };
                 int compared = 0;
                 bool saw_early_points = false;
+                bool saw_effects = false;
                 Action compare = () =>
                 {
+                    foreach (string effect in effects)
+                    {
+                        List<DPSF.DefaultTexturedQuadParticle> particles = GameDriver.Get<List<DPSF.DefaultTexturedQuadParticle>>(driver.Get<object>(effect), "mcParticles");
+                        saw_effects |= particles.Count > 0;
+                        Assert.All(particles, p => Assert.True(Vector3.Distance(effects_at / 10.0f, p.Position) < 300.0f, effect + " at " + p.Position));
+                    }
                     Seen then;
                     if (seen.TryGetValue(replay.mPreviousFrameInBuffer, out then))
                     {
@@ -84,6 +99,7 @@ namespace Orbitron.Tests
                 }, 3000);
                 Assert.True(compared >= 5, "compared frames: " + compared);
                 Assert.True(saw_early_points);
+                Assert.True(saw_effects);
 
                 // At its end the replay stops on its last frame, then starts again from the beginning
                 Assert.Equal(ReplaySystem.Actions.REPLAY_PAUSED, replay.mState);
