@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Orbitron.Tests
 {
-    // Issue #6: the gameplay classes (enemies, Atom, Multiplier, ShipShield, motion blur, lens flares) in a
+    // The gameplay classes (enemies, Atom, Multiplier, ShipShield, motion blur, lens flares) in a
     // started countdown game. A game start costs ~30-40 s here, so each test checks several jobs of one game.
     public class EntityTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Orbitron.Tests
 {
-    // The menus (#11), each driven from the main menu with the keys a player uses.
+    // The menus, each driven from the main menu with the keys a player uses.
     public class MenuTests
     {
         const string SAVE_FOLDER = "Orbitron Revolution Save 1_1";

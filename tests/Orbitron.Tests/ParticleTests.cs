@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Orbitron.Tests
 {
-    // Issue #7: the particle systems in a started guardian game (drillers attack its sectors). Particles live in
+    // The particle systems in a started guardian game (drillers attack its sectors). Particles live in
     // the scene's units, a tenth of the game's. A game start costs ~30-40 s here: one game carries every effect.
     public class ParticleTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Orbitron.Tests
 {
-    // Issue #9: the replay of a Countdown game (ReplaySystem, ReplayData).
+    // The replay of a Countdown game (ReplaySystem, ReplayData).
     public class ReplayTests
     {
         // What the player had on screen after one recorded frame

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Orbitron.Tests
 {
-    // Issue #12: the options, milestones and scores are saved by the game's own triggers and are back at the next start.
+    // The options, milestones and scores are saved by the game's own triggers and are back at the next start.
     public class SaveTests
     {
         const string SAVE_CONTAINER = "Orbitron Revolution Save 1_1";

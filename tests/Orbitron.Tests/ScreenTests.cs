@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Orbitron.Tests
 {
-    // The screens' jobs (#5): the loading screen, the video options and the trial's nag screen.
+    // The screens' jobs: the loading screen, the video options and the trial's nag screen.
     // (The splash screens handing on to the press-start screen: StartTests.)
     public class ScreenTests
     {
