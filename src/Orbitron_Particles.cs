@@ -575,7 +575,7 @@ namespace Orbitron
 
 
 
-            for (int i = 0; i < 28; i++)
+            for (int i = 0; i < ReplayData.MAX_PARTICLE_EFFECT_EVENTS; i++)
             {
                 int particle_event = mReplaySystem.GetParticleEventType(i);
                 if (particle_event != -1)
@@ -716,7 +716,7 @@ namespace Orbitron
             //
             //Loop for all 'events'.
             //
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < ReplayData.MAX_AUDIO_EVENTS_PER_FRAME; i++)
             {
                 string audio_event = mReplaySystem.GetAudioEvent(i);
                 if (audio_event != "")

@@ -44,10 +44,10 @@ namespace Orbitron
 
 
 
-        public bool GetIsDrillerActive(int index) { if (index < 4) { return mDrillerManager.mDrillers[index].IsActive(); } return false; }
-        public bool GetIsDrillerDrilling(int index) { if (index < 4) { return mDrillerManager.mDrillers[index].mState == Driller.Actions.DRILLER_DRILLING; } return false; }
-        public float GetDrillerHorizPosOffset(int index) { if (index < 4) { return mDrillerManager.mDrillers[index].mObjectToRingPosOffset; } return 0.0f; }
-        public float GetDrillerVertPos(int index) { if (index < 4) { return mDrillerManager.mDrillers[index].Position.Y; } return 0.0f; }
+        public bool GetIsDrillerActive(int index) { if (index < MAX_DRILLERS) { return mDrillerManager.mDrillers[index].IsActive(); } return false; }
+        public bool GetIsDrillerDrilling(int index) { if (index < MAX_DRILLERS) { return mDrillerManager.mDrillers[index].mState == Driller.Actions.DRILLER_DRILLING; } return false; }
+        public float GetDrillerHorizPosOffset(int index) { if (index < MAX_DRILLERS) { return mDrillerManager.mDrillers[index].mObjectToRingPosOffset; } return 0.0f; }
+        public float GetDrillerVertPos(int index) { if (index < MAX_DRILLERS) { return mDrillerManager.mDrillers[index].Position.Y; } return 0.0f; }
         public int GetNextSectorUnderAttack() { return mDrillerManager.GetNextSectorUnderAttack(); }
 
         public bool GetIsReconActive(int index) { if (index < MAX_RECONS) { return mRecons[index].IsActive(); } return false; }
@@ -55,55 +55,55 @@ namespace Orbitron
         public float GetReconVertPos(int index) { if (index < MAX_RECONS) { return mRecons[index].Position.Y; } return 0.0f; }
         public bool GetIsReconMovingLeft(int index) { if (index < MAX_RECONS) { return mRecons[index].IsMovingLeft(); } return false; }
 
-        public bool GetIsFighterActive(int index) { if (index < 6) { return mFighters[index].IsActive(); } return false; }
-        public float GetFighterHorizPosOffset(int index) { if (index < 6) { return mFighters[index].mObjectToRingPosOffset; } return 0.0f; }
-        public float GetFighterVertPos(int index) { if (index < 6) { return mFighters[index].Position.Y; } return 0.0f; }
-        public bool GetIsFighterMovingLeft(int index) { if (index < 6) { return mFighters[index].IsMovingLeft(); } return false; }
+        public bool GetIsFighterActive(int index) { if (index < MAX_FIGHTERS) { return mFighters[index].IsActive(); } return false; }
+        public float GetFighterHorizPosOffset(int index) { if (index < MAX_FIGHTERS) { return mFighters[index].mObjectToRingPosOffset; } return 0.0f; }
+        public float GetFighterVertPos(int index) { if (index < MAX_FIGHTERS) { return mFighters[index].Position.Y; } return 0.0f; }
+        public bool GetIsFighterMovingLeft(int index) { if (index < MAX_FIGHTERS) { return mFighters[index].IsMovingLeft(); } return false; }
 
-        public bool GetIsScoutActive(int index) { if (index < 10) { return mScouts[index].IsActive(); } return false; }
-        public float GetScoutHorizPosOffset(int index) { if (index < 10) { return mScouts[index].mObjectToRingPosOffset; } return 0.0f; }
-        public float GetScoutVertPos(int index) { if (index < 10) { return mScouts[index].Position.Y; } return 0.0f; }
-        public bool GetIsScoutMovingLeft(int index) { if (index < 10) { return mScouts[index].IsMovingLeft(); } return false; }
+        public bool GetIsScoutActive(int index) { if (index < MAX_SCOUTS) { return mScouts[index].IsActive(); } return false; }
+        public float GetScoutHorizPosOffset(int index) { if (index < MAX_SCOUTS) { return mScouts[index].mObjectToRingPosOffset; } return 0.0f; }
+        public float GetScoutVertPos(int index) { if (index < MAX_SCOUTS) { return mScouts[index].Position.Y; } return 0.0f; }
+        public bool GetIsScoutMovingLeft(int index) { if (index < MAX_SCOUTS) { return mScouts[index].IsMovingLeft(); } return false; }
 
-        public bool GetIsScannerActive(int index) { if (index < 4) { return mScanners[index].IsActive(); } return false; }
-        public float GetScannerHorizPosOffset(int index) { if (index < 4) { return mScanners[index].mObjectToRingPosOffset; } return 0.0f; }
-        public float GetScannerVertPos(int index) { if (index < 4) { return mScanners[index].Position.Y; } return 0.0f; }
-        public bool GetIsScannerMovingLeft(int index) { if (index < 4) { return mScanners[index].IsMovingLeft(); } return false; }
+        public bool GetIsScannerActive(int index) { if (index < MAX_SCANNERS) { return mScanners[index].IsActive(); } return false; }
+        public float GetScannerHorizPosOffset(int index) { if (index < MAX_SCANNERS) { return mScanners[index].mObjectToRingPosOffset; } return 0.0f; }
+        public float GetScannerVertPos(int index) { if (index < MAX_SCANNERS) { return mScanners[index].Position.Y; } return 0.0f; }
+        public bool GetIsScannerMovingLeft(int index) { if (index < MAX_SCANNERS) { return mScanners[index].IsMovingLeft(); } return false; }
 
-        public bool GetIsCarrierActive(int index) { if (index < 5) { return mCarriers[index].IsActive(); } return false; }
-        public float GetCarrierHorizPosOffset(int index) { if (index < 5) { return mCarriers[index].mObjectToRingPosOffset; } return 0.0f; }
-        public float GetCarrierVertPos(int index) { if (index < 5) { return mCarriers[index].Position.Y; } return 0.0f; }
-        public bool GetIsCarrierMovingLeft(int index) { if (index < 5) { return mCarriers[index].IsMovingLeft(); } return false; }
+        public bool GetIsCarrierActive(int index) { if (index < MAX_CARRIERS) { return mCarriers[index].IsActive(); } return false; }
+        public float GetCarrierHorizPosOffset(int index) { if (index < MAX_CARRIERS) { return mCarriers[index].mObjectToRingPosOffset; } return 0.0f; }
+        public float GetCarrierVertPos(int index) { if (index < MAX_CARRIERS) { return mCarriers[index].Position.Y; } return 0.0f; }
+        public bool GetIsCarrierMovingLeft(int index) { if (index < MAX_CARRIERS) { return mCarriers[index].IsMovingLeft(); } return false; }
 
-        public bool GetIsAtomActive(int index) { if (index < 6) { return mAtoms[index].IsActive(); } return false; }
-        public float GetAtomHorizPosOffset(int index) { if (index < 6) { return mAtoms[index].mObjectToRingPosOffset; } return 0.0f; }
-        public float GetAtomVertPos(int index) { if (index < 6) { return mAtoms[index].Position.Y; } return 0.0f; }
-        public bool GetIsAtomMovingLeft(int index) { if (index < 6) { return mAtoms[index].IsMovingLeft(); } return false; }
+        public bool GetIsAtomActive(int index) { if (index < MAX_ATOMS) { return mAtoms[index].IsActive(); } return false; }
+        public float GetAtomHorizPosOffset(int index) { if (index < MAX_ATOMS) { return mAtoms[index].mObjectToRingPosOffset; } return 0.0f; }
+        public float GetAtomVertPos(int index) { if (index < MAX_ATOMS) { return mAtoms[index].Position.Y; } return 0.0f; }
+        public bool GetIsAtomMovingLeft(int index) { if (index < MAX_ATOMS) { return mAtoms[index].IsMovingLeft(); } return false; }
 
         public bool GetIsQuarkActive(int index) { if (index < MAX_QUARKS) { return mQuarks[index].IsActive(); } return false; }
         public float GetQuarkHorizPosOffset(int index) { if (index < MAX_QUARKS) { return mQuarks[index].mObjectToRingPosOffset; } return 0.0f; }
         public float GetQuarkVertPos(int index) { if (index < MAX_QUARKS) { return mQuarks[index].Position.Y; } return 0.0f; }
         public bool GetIsQuarkMovingLeft(int index) { if (index < MAX_QUARKS) { return mQuarks[index].IsMovingLeft(); } return false; }
 
-        public bool GetIsSwordActive(int index) { if (index < 1) { return mSwords[index].IsActive(); } return false; }
-        public float GetSwordHorizPosOffset(int index) { if (index < 1) { return mSwords[index].mObjectToRingPosOffset; } return 0.0f; }
-        public float GetSwordVertPos(int index) { if (index < 1) { return mSwords[index].Position.Y; } return 0.0f; }
-        public bool GetIsSwordMovingLeft(int index) { if (index < 1) { return mSwords[index].IsMovingLeft(); } return false; }
+        public bool GetIsSwordActive(int index) { if (index < MAX_SWORDS) { return mSwords[index].IsActive(); } return false; }
+        public float GetSwordHorizPosOffset(int index) { if (index < MAX_SWORDS) { return mSwords[index].mObjectToRingPosOffset; } return 0.0f; }
+        public float GetSwordVertPos(int index) { if (index < MAX_SWORDS) { return mSwords[index].Position.Y; } return 0.0f; }
+        public bool GetIsSwordMovingLeft(int index) { if (index < MAX_SWORDS) { return mSwords[index].IsMovingLeft(); } return false; }
 
 
         public void DestroyAllActiveEnemies(bool regradless_of_radius, float within_this_radius, Vector3 from_this_point, float attacker_pos_offset, bool add_points_and_spawn_powercells, bool with_explosion_effect, GameTime game_time)
         {
             int i = 0;
-            i = 0; for (; i < 4; i++) { if (mDrillerManager.mDrillers[i].IsActive() && mDrillerManager.mDrillers[i].IsValidTimeToDie()) { Vector3 pos = mDrillerManager.mDrillers[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_DRILLER, 3, pos, attacker_pos_offset, mDrillerManager.mDrillers[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) { Do_BlastWave_DrillerKilled(pos); Do_EnemyDeath_Effect(pos, Color.Brown); } mDrillerManager.mDrillers[i].Disable(); IncrementNumberOfDrillsKilled(); } }
+            i = 0; for (; i < MAX_DRILLERS; i++) { if (mDrillerManager.mDrillers[i].IsActive() && mDrillerManager.mDrillers[i].IsValidTimeToDie()) { Vector3 pos = mDrillerManager.mDrillers[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_DRILLER, 3, pos, attacker_pos_offset, mDrillerManager.mDrillers[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) { Do_BlastWave_DrillerKilled(pos); Do_EnemyDeath_Effect(pos, Color.Brown); } mDrillerManager.mDrillers[i].Disable(); IncrementNumberOfDrillsKilled(); } }
             i = 0; for (; i < MAX_RECONS; i++) { if (mRecons[i].IsActive() && mRecons[i].IsValidTimeToDie()) { Vector3 pos = mRecons[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_RECON, 1, pos, attacker_pos_offset, mRecons[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Brown); mRecons[i].Disable(); } }
-            i = 0; for (; i < 6; i++) { if (mAtoms[i].IsActive() && mAtoms[i].IsValidTimeToDie()) { Vector3 pos = mAtoms[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(100, 1, pos, attacker_pos_offset, mAtoms[i].mObjectToRingPosOffset, game_time); for (int scatter = 0; scatter < 3; scatter++) { AddPointsAndSpawnPowerCells(50, 1, pos, attacker_pos_offset, mAtoms[i].mObjectToRingPosOffset, game_time); } } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Red); mAtoms[i].Disable(); } }
+            i = 0; for (; i < MAX_ATOMS; i++) { if (mAtoms[i].IsActive() && mAtoms[i].IsValidTimeToDie()) { Vector3 pos = mAtoms[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(100, 1, pos, attacker_pos_offset, mAtoms[i].mObjectToRingPosOffset, game_time); for (int scatter = 0; scatter < 3; scatter++) { AddPointsAndSpawnPowerCells(50, 1, pos, attacker_pos_offset, mAtoms[i].mObjectToRingPosOffset, game_time); } } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Red); mAtoms[i].Disable(); } }
             i = 0; for (; i < MAX_QUARKS; i++) { if (mQuarks[i].IsActive() && mQuarks[i].IsValidTimeToDie()) { Vector3 pos = mQuarks[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(50, 1, pos, attacker_pos_offset, mQuarks[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Red); mQuarks[i].Disable(); } }
-            i = 0; for (; i < 6; i++) { if (mFighters[i].IsActive() && mFighters[i].IsValidTimeToDie()) { Vector3 pos = mFighters[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(100, 1, pos, attacker_pos_offset, mFighters[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Beige); mFighters[i].Disable(); } }
-            i = 0; for (; i < 4; i++) { if (mScanners[i].IsActive() && mScanners[i].IsValidTimeToDie()) { Vector3 pos = mScanners[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(200, 2, pos, attacker_pos_offset, mScanners[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Beige); mScanners[i].Disable(); } }
+            i = 0; for (; i < MAX_FIGHTERS; i++) { if (mFighters[i].IsActive() && mFighters[i].IsValidTimeToDie()) { Vector3 pos = mFighters[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(100, 1, pos, attacker_pos_offset, mFighters[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Beige); mFighters[i].Disable(); } }
+            i = 0; for (; i < MAX_SCANNERS; i++) { if (mScanners[i].IsActive() && mScanners[i].IsValidTimeToDie()) { Vector3 pos = mScanners[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(200, 2, pos, attacker_pos_offset, mScanners[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Beige); mScanners[i].Disable(); } }
             i = 0; for (; i < mScanners.Count; i++) { if (mScanners[i] != null) { for (int j = 0; j < mScanners[i].mScannerProjectiles.Count; j++) { if (mScanners[i].mScannerProjectiles[j] != null && mScanners[i].mScannerProjectiles[j].IsActive()) { Vector3 pos = mScanners[i].mScannerProjectiles[j].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } mScanners[i].mScannerProjectiles[j].Disable(); } } } }
-            i = 0; for (; i < 10; i++) { if (mScouts[i].IsActive() && mScouts[i].IsValidTimeToDie()) { Vector3 pos = mScouts[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(50, 1, pos, attacker_pos_offset, mScouts[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Green); mScouts[i].Disable(); } }
-            i = 0; for (; i < 1; i++) { if (mSwords[i].IsActive() && mSwords[i].IsValidTimeToDie()) { Vector3 pos = mSwords[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_SWORD, 3, pos, attacker_pos_offset, mSwords[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.White); mSwords[i].Disable(); } }
-            i = 0; for (; i < 5; i++) { if (mCarriers[i].IsActive() && mCarriers[i].IsValidTimeToDie()) { Vector3 pos = mCarriers[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(200, 4, pos, attacker_pos_offset, mCarriers[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.White); mCarriers[i].Disable(); Vector3 pos_for_sound = pos / 10.0f; Do_BlastWave_FullEffect(pos_for_sound); DestroyAllActiveEnemies(regradless_of_radius, within_this_radius, from_this_point, mCarriers[i].mObjectToRingPosOffset, add_points_and_spawn_powercells, with_explosion_effect, game_time); } }
+            i = 0; for (; i < MAX_SCOUTS; i++) { if (mScouts[i].IsActive() && mScouts[i].IsValidTimeToDie()) { Vector3 pos = mScouts[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(50, 1, pos, attacker_pos_offset, mScouts[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.Green); mScouts[i].Disable(); } }
+            i = 0; for (; i < MAX_SWORDS; i++) { if (mSwords[i].IsActive() && mSwords[i].IsValidTimeToDie()) { Vector3 pos = mSwords[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(POINTS_FOR_KILLING_SWORD, 3, pos, attacker_pos_offset, mSwords[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.White); mSwords[i].Disable(); } }
+            i = 0; for (; i < MAX_CARRIERS; i++) { if (mCarriers[i].IsActive() && mCarriers[i].IsValidTimeToDie()) { Vector3 pos = mCarriers[i].Position; if (regradless_of_radius == false) { float dist = Vector3.Distance(from_this_point, pos); if (dist > within_this_radius) continue; } if (add_points_and_spawn_powercells) { AddPointsAndSpawnPowerCells(200, 4, pos, attacker_pos_offset, mCarriers[i].mObjectToRingPosOffset, game_time); } if (with_explosion_effect) Do_EnemyDeath_Effect(pos, Color.White); mCarriers[i].Disable(); Vector3 pos_for_sound = pos / 10.0f; Do_BlastWave_FullEffect(pos_for_sound); DestroyAllActiveEnemies(regradless_of_radius, within_this_radius, from_this_point, mCarriers[i].mObjectToRingPosOffset, add_points_and_spawn_powercells, with_explosion_effect, game_time); } }
         }
 
 
@@ -209,7 +209,7 @@ namespace Orbitron
 
             mcExplosionShockwaveParticleSystem.Explode();
 
-            RecordParticleEvent(0, pos, mcExplosionShockwaveParticleSystem.ShockwaveColor);
+            RecordParticleEvent(PARTICLE_EVENT_BLASTWAVE_FULL_EFFECT, pos, mcExplosionShockwaveParticleSystem.ShockwaveColor);
         }
 
         public void Do_BlastWave_SpawnEffect(Vector3 pos)
@@ -227,7 +227,7 @@ namespace Orbitron
 
             mcExplosionShockwaveParticleSystem.Explode();
 
-            RecordParticleEvent(1, pos, mcExplosionShockwaveParticleSystem.ShockwaveColor);
+            RecordParticleEvent(PARTICLE_EVENT_BLASTWAVE_SPAWN_EFFECT, pos, mcExplosionShockwaveParticleSystem.ShockwaveColor);
         }
 
         public void Do_BlastWave_DrillerKilled(Vector3 pos)
@@ -281,7 +281,7 @@ namespace Orbitron
 
             mcExplosionShockwaveParticleSystem.Explode();
 
-            RecordParticleEvent(9, pos, color);
+            RecordParticleEvent(PARTICLE_EVENT_BLASTWAVE_ENEMY_KILLED, pos, color);
         }
 
         public void Do_WarpIn_SpawnEffect(Vector3 pos)
@@ -313,7 +313,7 @@ namespace Orbitron
 
             mcWarpInParticleSystem.Explode();
 
-            RecordParticleEvent(2, pos, mcWarpInParticleSystem.WarpInColor);
+            RecordParticleEvent(PARTICLE_EVENT_WARP_IN_SPAWN_EFFECT, pos, mcWarpInParticleSystem.WarpInColor);
         }
 
         #endregion

@@ -24,7 +24,7 @@ namespace Orbitron
         public const int NUM_SWORDS = OrbitronGame.MAX_SWORDS;
         public const int NUM_DRILLERS = OrbitronGame.MAX_DRILLERS;
 
-        // Events per frame (the playback loops in OrbitronGame go over 28 and 10)
+        // Events per frame
         public const int MAX_PARTICLE_EFFECT_EVENTS = 28;
         public const int MAX_AUDIO_EVENTS_PER_FRAME = 10;
 
