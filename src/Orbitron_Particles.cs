@@ -262,7 +262,7 @@ namespace Orbitron
             mcExplosionParticleSystem.ShockwaveTransparency = 0.9f;
             mcExplosionParticleSystem.ShockwaveColor = color;
             mcExplosionParticleSystem.ShockwaveDuration = 0.75f;
-            mcExplosionParticleSystem.ShockwaveSize = miPARTICLE_SYSTEM_UPDATES_PER_SECOND;
+            mcExplosionParticleSystem.ShockwaveSize = 30;
 
             mcExplosionParticleSystem.mCameraPos = this.mViewPosition;
 
@@ -313,7 +313,7 @@ namespace Orbitron
 
             mcExplosionDebrisParticleSystem.ShockwaveTransparency = 0.8f;
             mcExplosionDebrisParticleSystem.ShockwaveColor = color;
-            mcExplosionDebrisParticleSystem.ShockwaveDuration = MIN_INTENSITY__SUN_LIGHT;
+            mcExplosionDebrisParticleSystem.ShockwaveDuration = 1.2f;
             mcExplosionDebrisParticleSystem.ShockwaveSize = 60;
 
             mcExplosionDebrisParticleSystem.mCameraPos = this.mViewPosition;
@@ -347,7 +347,7 @@ namespace Orbitron
 
 
             mcFlyingSparksParticleSystem.Enabled = true;
-            mcFlyingSparksParticleSystem.Emitter.BurstParticles = POINTS_FOR_KILLING_RECON;
+            mcFlyingSparksParticleSystem.Emitter.BurstParticles = 25;
 
 
             //
@@ -451,7 +451,7 @@ namespace Orbitron
 
 
             mcWaveBombParticleSystem.ShockwaveTransparency = 0.9f;
-            mcWaveBombParticleSystem.ShockwaveDuration = MAX_INTENSITY__SUN_LIGHT;
+            mcWaveBombParticleSystem.ShockwaveDuration = 1.5f;
             mcWaveBombParticleSystem.ShockwaveSize = 600;
             mcWaveBombParticleSystem.ShockwaveZAxisEnabled = false;
             mcWaveBombParticleSystem.ShockwaveYZNegativeAxisEnabled = false;

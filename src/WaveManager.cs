@@ -553,7 +553,7 @@ namespace Orbitron
 			}
 
 			float deg_offset_to_backside = 10.0f * MathHelper.Pi / 180.0f;
-			if ( TRANSPARENCY_SPEED + mSpawnDistanceNearTarget > 360.0f )
+			if ( 10.0f + mSpawnDistanceNearTarget > 360.0f )
 				deg_offset_to_backside = 360.0f - deg_offset_to_backside;
 			float spawnnear_dist_adjusted = mSpawnDistanceNearTarget;
 			if ( extra_close_to_target && this.OrbitronGame.GetNumActiveRecons() == 0 )

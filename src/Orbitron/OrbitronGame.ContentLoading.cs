@@ -642,7 +642,7 @@ namespace Orbitron
             mMultiplierModelsArray[0] = 5;
             mMultiplierModelsArray[1] = 10;
             mMultiplierModelsArray[2] = 20;
-            mMultiplierModelsArray[3] = miPARTICLE_SYSTEM_UPDATES_PER_SECOND;
+            mMultiplierModelsArray[3] = 30;
             mMultiplierModelsArray[4] = 40;
             mMultiplierModelsArray[5] = 50;
             mMultiplierModelsArray[6] = 60;

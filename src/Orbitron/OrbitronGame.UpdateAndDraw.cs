@@ -642,7 +642,7 @@ namespace Orbitron
             if (mDebugMenu.mDebugOption_ShowSunburnStats)
             {
                 SynapseGaming.LightingSystem.Core.SystemConsole.Render(base.GraphicsDevice, SystemStatisticCategory.Sunburn, true,
-                        false, new Vector2(OrbitronGame.FRAMES_PER_SECOND, 120), Vector2.One, Color.White, game_time);
+                        false, new Vector2(60, 120), Vector2.One, Color.White, game_time);
             }
 
             DrawDebugLines(mGraphics);

@@ -405,8 +405,8 @@ namespace Orbitron
             {
                 Matrix objectRotationMatrix = OrbitronGame.RING_ROTATION_MATRIX * Matrix.CreateRotationX(mObjectToRingPosOffset) * Matrix.CreateRotationY(mObjectToRingPosOffset);
                 Vector3 position = OrbitronGame.RING_POSITION + Vector3.Transform(OrbitronGame.RING_ROTATION_RIGHT, objectRotationMatrix) * (mObjectToRingDistanceOffset - DISTANCE_FROM_DRILLER_TO_ITS_TARGET);
-                position.Y -= HEALTH_REDUCED_WHEN_HIT_BY_SHIP_PROJECTILE;
-                position /= HEALTH_REDUCED_WHEN_HIT_BY_SHIP_PROJECTILE;
+                position.Y -= 10.0f;
+                position /= 10.0f;
 
                 mcSectorSparksParticleSystem.Enabled = true;
                 mcSectorSparksParticleSystem.Emitter.BurstParticles = 10;

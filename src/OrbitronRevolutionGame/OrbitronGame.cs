@@ -249,7 +249,7 @@ namespace Orbitron
         }
         private void DrawDebugTextToFindSluggishness() {
             float x_pos = 30.0f;
-            float y_pos = OrbitronGame.FADE_TO_BLACK_SPEED__FAST;
+            float y_pos = 400.0f;
             string sluggish_str = "";
 
             if (mIsRunningSlowly)
@@ -663,7 +663,7 @@ namespace Orbitron
             i = 0;
             for (; i < mSpaceShip.GetMaxPowershots(); i++) {
                 if (mSpaceShip.GetIsPowerShotActive(i)) {              
-                    if (mSpaceShip.GetPowerShotDistanceCovered(i) > SHIP_DEATH_POINT_LIGHT_INTENSITY_INCREASE_PER_FRAME) {
+                    if (mSpaceShip.GetPowerShotDistanceCovered(i) > 0.03f) {
                         Vector3 powershot_pos = mSpaceShip.GetPowerShotPos(i);
                         float dist = Vector3.Distance(ship_transform, powershot_pos);
                         mult = 2.0f;

@@ -700,7 +700,7 @@ namespace Orbitron
 
                 if (mSplashScreen != null)
                 {
-                    mInitialTestsIndicateMessage_Y = gScreenSize_Height - miPARTICLE_SYSTEM_UPDATES_PER_SECOND;
+                    mInitialTestsIndicateMessage_Y = gScreenSize_Height - 30;
                 }
 
                 SetViewPort();

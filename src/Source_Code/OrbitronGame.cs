@@ -195,7 +195,7 @@ namespace Orbitron
                                 }
 
                                 bool up_to_boss_wave = false;
-                                float screen_shake_distance = gScreenSize_Width * MAX_INTENSITY__SUN_LIGHT;
+                                float screen_shake_distance = gScreenSize_Width * 1.5f;
                                 Vector3 check_pos = carrier_pos;
                                 bool keep_on_a_banking = true;
                                 bool destroy_the_output_boss_too = true;
