@@ -598,8 +598,6 @@ namespace Orbitron
                 range_distance = 3440;
             }
 
-            var randomised_spaceships_on = this.OrbitronGame.IsDebugMenu_FreeCam();
-
             for (var i = 0; i < 4; i++)
             {
                 if (this.OrbitronGame.IsRingSectorActive(i))

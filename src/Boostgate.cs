@@ -193,8 +193,8 @@ namespace Orbitron
                 }
             }
 
-            bool going_left = false;
-            mObjectToRingPosOffset = OrbitronGame.GetNewPositionIfCloseToShip(mObjectToRingPosOffset, going_left);
+            bool target_is_driller_instead_of_ship = false;
+            mObjectToRingPosOffset = OrbitronGame.GetNewPositionIfCloseToShip(mObjectToRingPosOffset, target_is_driller_instead_of_ship);
 
             mState = Actions.BOOSTGATE_ACTIVE;
             mInvincibileTimer = INVINCIBLE_TIME_WHEN_SPAWNED;

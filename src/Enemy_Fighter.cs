@@ -130,10 +130,10 @@ namespace Orbitron
         {
             mState = Actions.FIGHTER_FLY_AROUND_RING;
 
-            bool improved_ai = false;
+            bool extra_close_to_target = false;
             bool is_guardian_mode = OrbitronGame.IsGuardianMode();
 
-            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(improved_ai, is_guardian_mode);
+            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(extra_close_to_target, is_guardian_mode);
 
             float random_height = 0.0f + RNG.GetRandomFloat(FIGHTER_TOP_MOST_VERTICAL_MOVEMENT, FIGHTER_BOTTOM_MOST_VERTICAL_MOVEMENT);
             Vector3 position = Position;

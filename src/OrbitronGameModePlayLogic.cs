@@ -522,12 +522,12 @@ namespace Orbitron
 
         private void GameIsOver_DestroyAllEnemies(GameTime game_time)
         {
-            bool does_indivual_explosions = true;
-            float indiv_minx = 0.0f;
-            Vector3 indiv_decal = Vector3.Zero;
-            bool does_secondary_explosion = false;
-            bool check_if_exploding_for_individual_explosions = true;
-            this.OrbitronGame.DestroyAllActiveEnemies(does_indivual_explosions, indiv_minx, indiv_decal, 0.0f, does_secondary_explosion, check_if_exploding_for_individual_explosions, game_time);
+            bool regardless_of_radius = true;
+            float within_this_radius = 0.0f;
+            Vector3 from_this_point = Vector3.Zero;
+            bool add_points_and_spawn_powercells = false;
+            bool with_explosion_effect = true;
+            this.OrbitronGame.DestroyAllActiveEnemies(regardless_of_radius, within_this_radius, from_this_point, 0.0f, add_points_and_spawn_powercells, with_explosion_effect, game_time);
         }
 
         public void GameEnd()

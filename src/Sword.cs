@@ -100,9 +100,9 @@ namespace Orbitron
 
         void SetupSword(GameTime game_time)
         {
-            bool is_quark = false;
+            bool extra_close_to_target = false;
             bool is_guardian_mode = OrbitronGame.IsGuardianMode();
-            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(is_quark, is_guardian_mode);
+            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(extra_close_to_target, is_guardian_mode);
             mState = Actions.SWORD_ACTIVE;
 
             float min_speed = OrbitronGame.GetFrameBasedTimer(game_time, SWORD_MIN_HORIZONTAL_MOVEMENT_SPEED);

@@ -863,12 +863,12 @@ namespace Orbitron
             {
                 LensFlareComponent mSingleLensFlare = new LensFlareComponent();
 
-                bool top = (x == 0);
-                bool right = (x == 1);
-                bool bottom_left = (x == 2 || x == 3);
-                bool left = (x == 4);
+                bool is_sun = (x == 0);
+                bool is_sector = (x == 1);
+                bool is_power_shot = (x == 2 || x == 3);
+                bool is_engine = (x == 4);
                 bool bLighten = (x == 0 ? true : false);
-                mSingleLensFlare.Initialize(this, top, right, bottom_left, left, bLighten);
+                mSingleLensFlare.Initialize(this, is_sun, is_sector, is_power_shot, is_engine, bLighten);
                 mLensFlares.Add(mSingleLensFlare);
                 mLensFlares[x].LoadContent(mGraphics);
             }

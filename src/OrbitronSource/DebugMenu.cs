@@ -328,14 +328,14 @@ namespace Orbitron
                 }
                 else if (12 == mCurrentLineSelected)
                 {
-                    bool causing_chain_reaction = true;
-                    float dist_from_objects = 0f;
-                    Vector3 explosion_origin = Vector3.Zero;
-                    bool should_always_show_explosion_vfx = false;
-                    bool force_to_counterclockwise = true;
-                    OrbitronGame.DestroyAllActiveEnemies(causing_chain_reaction, dist_from_objects, explosion_origin,
-                        0f, should_always_show_explosion_vfx,
-                        force_to_counterclockwise, game_time);
+                    bool regardless_of_radius = true;
+                    float within_this_radius = 0f;
+                    Vector3 from_this_point = Vector3.Zero;
+                    bool add_points_and_spawn_powercells = false;
+                    bool with_explosion_effect = true;
+                    OrbitronGame.DestroyAllActiveEnemies(regardless_of_radius, within_this_radius, from_this_point,
+                        0f, add_points_and_spawn_powercells,
+                        with_explosion_effect, game_time);
 
                     OrbitronGame.SendOutWaveEndMessage(game_time);
 

@@ -250,8 +250,8 @@ namespace Orbitron
                     (OrbitronGame.DoesGameNeedToSaveScores() 
                         || OrbitronGame.mSaveLoadManager.mSaveScoresDuringFadeToBlack))
                 {
-                    bool save_later = false;
-                    OrbitronGame.SaveScore(save_later);// saving scores here
+                    bool is_auto_save = false;
+                    OrbitronGame.SaveScore(is_auto_save);// saving scores here
                     OrbitronGame.SetGameNeedsToSaveScores(false);
                     OrbitronGame.mSaveLoadManager.mSaveScoresDuringFadeToBlack = false;
                 }
@@ -609,8 +609,8 @@ namespace Orbitron
                     else if (DIALOG_BOX_OPTION__EXIT_GAME == mDialogBoxOptionRequest)
                     {
                         // saving here for game exit from pause menu
-                        bool save_later = false;
-                        OrbitronGame.SaveScore(save_later);
+                        bool is_auto_save = false;
+                        OrbitronGame.SaveScore(is_auto_save);
                         OrbitronGame.SetGameNeedsToSaveScores(false);
 
                         Toggle();  // Disable pause menu

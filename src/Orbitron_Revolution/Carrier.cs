@@ -139,9 +139,9 @@ namespace Orbitron
         {
             mState = Actions.CARRIER_FLY_AROUND_RING;
 
-            bool spawn_ahead_of_ship = false;
+            bool extra_close_to_target = false;
             bool guardian_mode_enabled = OrbitronGame.IsGuardianMode();
-            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(spawn_ahead_of_ship, guardian_mode_enabled);
+            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(extra_close_to_target, guardian_mode_enabled);
 
             float y = 0.0f + RNG.GetRandomFloat(CARRIER_TOP_MOST_VERTICAL_MOVEMENT, CARRIER_BOTTOM_MOST_VERTICAL_MOVEMENT);//y offset, for now use static default starting position
             Vector3 new_posiiton = Position;

@@ -194,14 +194,14 @@ namespace Orbitron
                                     mcAudioManager.Play3DCue(AUDIO_STRING__SND_Carrier_Explosion, mAudioCameraObject);
                                 }
 
-                                bool up_to_boss_wave = false;
-                                float screen_shake_distance = gScreenSize_Width * 1.5f;
-                                Vector3 check_pos = carrier_pos;
-                                bool keep_on_a_banking = true;
-                                bool destroy_the_output_boss_too = true;
-                                DestroyAllActiveEnemies(up_to_boss_wave, screen_shake_distance, check_pos,
-                                    mCarriers[i].mObjectToRingPosOffset, keep_on_a_banking,
-                                    destroy_the_output_boss_too, game_time);
+                                bool regardless_of_radius = false;
+                                float within_this_radius = gScreenSize_Width * 1.5f;
+                                Vector3 from_this_point = carrier_pos;
+                                bool add_points_and_spawn_powercells = true;
+                                bool with_explosion_effect = true;
+                                DestroyAllActiveEnemies(regardless_of_radius, within_this_radius, from_this_point,
+                                    mCarriers[i].mObjectToRingPosOffset, add_points_and_spawn_powercells,
+                                    with_explosion_effect, game_time);
 
                                 float shake_distance = 5f;
                                 float shake_duration = 0.75f;

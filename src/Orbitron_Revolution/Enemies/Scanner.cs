@@ -170,9 +170,9 @@ namespace Orbitron
             mState = Actions.SCANNER_FLY_AROUND_RING;
 
             // Set the position based upon where the ship is currently
-            bool asteroid_ring = false;
-            bool guardian_ring = OrbitronGame.IsGuardianMode();
-            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(asteroid_ring, guardian_ring);
+            bool extra_close_to_target = false;
+            bool target_is_driller_instead_of_ship = OrbitronGame.IsGuardianMode();
+            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(extra_close_to_target, target_is_driller_instead_of_ship);
 			float vert_pos = RNG.GetRandomFloat(SCANNER_TOP_MOST_VERTICAL_MOVEMENT, SCANNER_BOTTOM_MOST_VERTICAL_MOVEMENT);
 			Vector3 pos = Position;
 			pos.Y = vert_pos;

@@ -156,9 +156,9 @@ namespace Orbitron
             }
 
             // Calculate the mesh's position and rotation around the ring
-            Matrix RingObjectType = ringworld.RenderableMeshes[0].MeshToObject;
+            Matrix ring_mesh_to_object = ringworld.RenderableMeshes[0].MeshToObject;
             RenderableMesh mesh = SceneObject.RenderableMeshes[0];
-            Matrix ROT = RingObjectType * Matrix.CreateRotationX(mObjectToRingPosOffset) * Matrix.CreateRotationY(mObjectToRingPosOffset);
+            Matrix ROT = ring_mesh_to_object * Matrix.CreateRotationX(mObjectToRingPosOffset) * Matrix.CreateRotationY(mObjectToRingPosOffset);
             Vector3 final_pos = OrbitronGame.RING_POSITION + (Vector3.Transform(OrbitronGame.RING_ROTATION_RIGHT, ROT) * mObjectToRingDistanceOffset);
             final_pos.Y += mVerticalPos;
             Position = final_pos;

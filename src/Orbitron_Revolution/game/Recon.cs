@@ -133,8 +133,8 @@ namespace Orbitron
                 }
             }
 
-            bool bonus_round = OrbitronGame.IsGuardianMode();
-            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(no_recons_for_some_time, bonus_round);
+            bool target_is_driller_instead_of_ship = OrbitronGame.IsGuardianMode();
+            mObjectToRingPosOffset = OrbitronGame.GetEnemySpawnPosition(no_recons_for_some_time, target_is_driller_instead_of_ship);
 
             mState = Actions.RECON_ACTIVE;
             mVerticalMovement = 0.0f + RNG.GetRandomFloat(RECON_TOP_MOST_VERTICAL_MOVEMENT, RECON_BOTTOM_MOST_VERTICAL_MOVEMENT);
