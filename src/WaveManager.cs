@@ -309,6 +309,12 @@ namespace Orbitron
 				this.OrbitronGame.SendOutWaveEndMessage( game_time );
 		}
 
+		// A wave cleared early ends at its shortened time, in this game only
+		private int GetWaveMaxSeconds( int[,] wave_info, int wave_arr_index )
+		{
+			return ( mShortenedMaxSeconds > -1 ) ? mShortenedMaxSeconds : wave_info[ wave_arr_index, 0 ];
+		}
+
 		#region Guardian Mode Wave Managing
 
 		// Waves are based on a maximum amount of time to play
@@ -327,13 +333,13 @@ namespace Orbitron
 					bool extend_wave = true;
 					if ( wave_arr_index == 0 )
 					{
-						if ( mElapsedSeconds < ( mShortenedMaxSeconds > -1 ? mShortenedMaxSeconds : mWaveInfo_GuardianMode[ wave_arr_index, 0 ] ) + 1 )
+						if ( mElapsedSeconds < GetWaveMaxSeconds( mWaveInfo_GuardianMode, wave_arr_index ) + 1 )
 							extend_wave = false;
 					}
 
 					if ( extend_wave )
 					{
-						int remaining_seconds = ( mShortenedMaxSeconds > -1 ? mShortenedMaxSeconds : mWaveInfo_GuardianMode[ wave_arr_index, 0 ] ) - mElapsedSeconds;
+						int remaining_seconds = GetWaveMaxSeconds( mWaveInfo_GuardianMode, wave_arr_index ) - mElapsedSeconds;
 						if ( remaining_seconds > 5 )
 						{
 							// Reset wave seconds so it ends 5 more seconds into the future
@@ -344,7 +350,7 @@ namespace Orbitron
 				}
 
 				// Time to start the next wave
-				int max_seconds = ( mShortenedMaxSeconds > -1 ) ? mShortenedMaxSeconds : mWaveInfo_GuardianMode[ wave_arr_index, 0 ];
+				int max_seconds = GetWaveMaxSeconds( mWaveInfo_GuardianMode, wave_arr_index );
 				if ( mElapsedSeconds == max_seconds )
 				{
 					this.OrbitronGame.SendOutWaveEndMessage( game_time );
@@ -372,7 +378,7 @@ namespace Orbitron
 				if ( this.OrbitronGame.GetNumActiveEnemies() < 1 )
 				{
 					// End this wave now
-					int remaining_seconds = ( mShortenedMaxSeconds > -1 ? mShortenedMaxSeconds : mWaveInfo_SurvivalMode[ wave_arr_index, 0 ] ) - mElapsedSeconds;
+					int remaining_seconds = GetWaveMaxSeconds( mWaveInfo_SurvivalMode, wave_arr_index ) - mElapsedSeconds;
 					if ( remaining_seconds > 0 )
 					{
 						// Reset wave max seconds so it ends at the current second
@@ -382,7 +388,7 @@ namespace Orbitron
 				}
 
 				// Time to start the next wave
-				int max_seconds = ( mShortenedMaxSeconds > -1 ) ? mShortenedMaxSeconds : mWaveInfo_SurvivalMode[ wave_arr_index, 0 ];
+				int max_seconds = GetWaveMaxSeconds( mWaveInfo_SurvivalMode, wave_arr_index );
 				if ( mElapsedSeconds == max_seconds )
 				{
 					this.OrbitronGame.SendOutWaveEndMessage( game_time );
