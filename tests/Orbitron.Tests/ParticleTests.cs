@@ -89,7 +89,7 @@ namespace Orbitron.Tests
         //=====================================================================================================
 
         // The particles alive in a system (the stand-in's list)
-        static List<DefaultTexturedQuadParticle> Particles(object particle_system)
+        internal static List<DefaultTexturedQuadParticle> Particles(object particle_system)
         {
             return GameDriver.Get<List<DefaultTexturedQuadParticle>>(particle_system, "mcParticles");
         }

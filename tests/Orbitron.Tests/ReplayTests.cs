@@ -67,7 +67,7 @@ namespace Orbitron.Tests
                 {
                     foreach (string effect in effects)
                     {
-                        List<DPSF.DefaultTexturedQuadParticle> particles = GameDriver.Get<List<DPSF.DefaultTexturedQuadParticle>>(driver.Get<object>(effect), "mcParticles");
+                        List<DPSF.DefaultTexturedQuadParticle> particles = ParticleTests.Particles(driver.Get<object>(effect));
                         saw_effects |= particles.Count > 0;
                         Assert.All(particles, p => Assert.True(Vector3.Distance(effects_at / 10.0f, p.Position) < 300.0f, effect + " at " + p.Position));
                     }
