@@ -51,8 +51,24 @@ namespace Orbitron.Tests
                 ReleaseKey(Keys.Right);
                 driver.Game.SetPoints(4000);
 
+                // The ship flies on (D, which the replay doesn't read) to the game's end; the replay starts from
+                // the beginning without the thrust trail that was left
+                HoldKey(Keys.D);
                 EndCountdownSoon(driver);
-                driver.FramesUntil(() => replay.IsActive(), 3000);
+                object trail = GameDriver.Get<object>(ship, "mcThrustParticleSystem");
+                List<DPSF.DefaultTexturedQuadParticle> trail_before = null;
+                driver.FramesUntil(() =>
+                {
+                    if (replay.IsActive())
+                    {
+                        return true;
+                    }
+                    trail_before = new List<DPSF.DefaultTexturedQuadParticle>(ParticleTests.Particles(trail));
+                    return false;
+                }, 3000);
+                ReleaseKey(Keys.D);
+                Assert.NotEmpty(trail_before);
+                Assert.DoesNotContain(ParticleTests.Particles(trail), p => trail_before.Contains(p));
                 Assert.True(driver.Game.IsGameOver());
                 Assert.Equal(ReplaySystem.Actions.REPLAY_PLAYING_FORWARD, replay.mState);
 

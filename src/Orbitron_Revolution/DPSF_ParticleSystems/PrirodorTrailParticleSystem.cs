@@ -96,7 +96,7 @@ namespace DPSF.ParticleSystems
             ParticleEvents.AddEveryTimeEvent(UpdateParticleToFaceTheCamera, MAX_PARTICLES_PER_SECOND / 3);
 
             ParticleSystemEvents.AddEveryTimeEvent(UpdateParticleSystemDynamicallyUpdateParticlesEmittedBasedOnSpeed);
-            ParticleEvents.AddEveryTimeEvent(UpdateParticleSystem_CheckToSeeIfWeShouldKillEffect, 200);
+            ParticleSystemEvents.AddEveryTimeEvent(UpdateParticleSystem_CheckToSeeIfWeShouldKillEffect, 200);
 
             // Set the Emitter's position
             Emitter.PositionData.Position = new Vector3(0, 50, 0);
@@ -144,13 +144,13 @@ namespace DPSF.ParticleSystems
             _emittersLastPosition = Emitter.PositionData.Position;
         }
 
-        protected void UpdateParticleSystem_CheckToSeeIfWeShouldKillEffect(DefaultTexturedQuadParticle cParticle, float fElapsedTimeInSeconds)
+        protected void UpdateParticleSystem_CheckToSeeIfWeShouldKillEffect(float fElapsedTimeInSeconds)
         {
             if (mShouldHideEffect == true)
             {
                 mShouldHideEffect = false;
 
-                cParticle.NormalizedElapsedTime = 1.0f;
+                RemoveAllParticles();
 
                 _emittersLastPosition = Vector3.Zero;
             }
