@@ -100,7 +100,8 @@ namespace Orbitron.Tests
             FramesUntil(() => Game.mGameState == OrbitronGame.Actions.GAMESTATE_MAIN_MENU && !Game.IsFadingToBlack(), 3000);
             Frames(30);
             Press(Keys.Enter);
-            FramesUntil(() => Menu.mState == MainMenu.Actions.MENU_FULL_MENU);
+            // the entries take no Enter while the title's voice (a real-time sound) plays
+            FramesUntil(() => Menu.mState == MainMenu.Actions.MENU_FULL_MENU && !Game.mcAudioManager.IsPlaying("VO_Orbitron"));
         }
 
         // From the main menu's entries: START GAME, the mode modes_down below GUARDIAN, the loading screen and the

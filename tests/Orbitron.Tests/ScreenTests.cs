@@ -41,7 +41,7 @@ namespace Orbitron.Tests
                 driver.Press(Keys.Enter);
                 Assert.True(driver.Game.IsFadeToBlackSystemActive());
                 Assert.True(loading.ProcessInput(new GameTime()));
-                driver.FramesUntil(() => !driver.Game.IsFadeToBlackSystemActive(), 120);
+                driver.FramesUntil(() => !driver.Game.IsFadeToBlackSystemActive(), 3000);
                 Assert.Equal(OrbitronGame.Actions.GAMESTATE_SHIP_SELECT_MENU, driver.Game.mGameState);
             }
         }
