@@ -101,7 +101,7 @@ namespace Orbitron.Tests
             Frames(30);
             Press(Keys.Enter);
             // the entries take no Enter while the title's voice (a real-time sound) plays
-            FramesUntil(() => Menu.mState == MainMenu.Actions.MENU_FULL_MENU && !Game.mcAudioManager.IsPlaying("VO_Orbitron"));
+            FramesUntil(() => Menu.mState == MainMenu.Actions.MENU_FULL_MENU && !Game.mcAudioManager.IsPlaying(OrbitronGame.AUDIO_STRING__VO_Orbitron));
         }
 
         // From the main menu's entries: START GAME, the mode modes_down below GUARDIAN, the loading screen and the
